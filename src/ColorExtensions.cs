@@ -6,4 +6,6 @@ using UnityEngine;
         {
             _color = new Color(_color.r * reduseAmount, _color.g * reduseAmount, _color.b * reduseAmount);
         }
+
+        public static Color HexToColor(this string _hex) { return Helpers.HexToColor(_hex); }
     }

@@ -1075,7 +1075,7 @@ public class Common
     /// split the remainder (100 - own share) in proportion to random weights. The second element of
     /// each party's pair is copied over unchanged.
     /// </summary>
-    public static void seperateRandomVotesToCity(float _votes, string _cityName, bool _addToVotes, float _maxVotes = 80f) {
+    public static void seperateRandomVotesToCity(float _votes, string _cityName, bool _addToVotes = false, float _maxVotes = 80f) {
         if(_addToVotes)
         {
             // When adding, the delta is applied on top of the party's stored share, so 30 plus 5

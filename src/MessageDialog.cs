@@ -40,7 +40,7 @@ public class MessageDialog : MonoBehaviour
         return m_instance;
     }
 
-    public static void show(string _message, ResultAction _resultAction, string _title="", bool _hasCancel=true, bool _mitingButtons=false)
+    public static void show(string _message, ResultAction _resultAction = null, string _title="", bool _hasCancel=true, bool _mitingButtons=false)
     {
         if (m_instance != null)
         {

@@ -159,7 +159,7 @@ public class YetiAnalytics {
 	/// <param name="_float_val2">Float value2.</param>
 	/// <param name="_float_val3">Float value3.</param>
 	/// <param name="_fps_avg">Fps avg.</param>
-	public static void sendEvent(string _event, string _action, string _str_val, float _float_val1, float _float_val2, float _float_val3, float _fps_avg) {
+	public static void sendEvent(string _event, string _action, string _str_val = "", float _float_val1 = 0, float _float_val2 = 0, float _float_val3 = 0, float _fps_avg = 0) {
 		if(sendYetiAnalytics) {
 			JSONObject _json = new JSONObject(JSONObject.Type.OBJECT);
 			_json.AddField("type", "event");

@@ -1,0 +1,119 @@
+// Stand-in for the Unity engine (UnityEngine.Networking): the background transfer behind WWW and
+// UnityWebRequest. Not the engine; written for this project's scripts. Real HTTP through HttpClient,
+// file:// URLs read from disk.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace UnityEngine.Networking
+{
+    /// <summary>
+    /// Stand-in only. The player loop runs frames much faster than real time, so asking a transfer that
+    /// is not done yet whether it is done waits up to PollWaitMilliseconds of real time for it first
+    /// (a frame's worth): while a request is in flight, simulated time cannot run far ahead of the network.
+    /// </summary>
+    public static class WebTransfers
+    {
+        public static int PollWaitMilliseconds = 20;
+        static int s_inFlight;
+        /// <summary>Transfers started and not yet finished.</summary>
+        public static int InFlight => Volatile.Read(ref s_inFlight);
+        internal static void Began() => Interlocked.Increment(ref s_inFlight);
+        internal static void Ended() => Interlocked.Decrement(ref s_inFlight);
+
+        static HttpClient s_client;
+        internal static HttpClient Client => s_client ??= new HttpClient(new HttpClientHandler { AllowAutoRedirect = true }) { Timeout = TimeSpan.FromSeconds(60) };
+    }
+
+    internal sealed class WebJob
+    {
+        volatile bool m_done;
+        long m_received, m_total = -1, m_sent, m_toSend;
+        Task m_task;
+
+        public byte[] body;            // the response body (also on HTTP errors)
+        public string error;           // null when fine
+        public bool networkError, httpError;
+        public long responseCode;
+        public string savePath;        // DownloadHandlerFile: body written here on success
+
+        public bool started => m_task != null;
+        public bool done { get { if (!m_done && m_task != null) { try { m_task.Wait(WebTransfers.PollWaitMilliseconds); } catch (Exception) { } } return m_done; } }
+        public float downloadProgress => m_done ? 1f : m_total > 0 ? Math.Min(1f, (float)Interlocked.Read(ref m_received) / m_total) : 0f;
+        public float uploadProgress => m_done ? 1f : m_toSend > 0 ? (float)Interlocked.Read(ref m_sent) / m_toSend : 0f;
+        public ulong receivedBytes => (ulong)Interlocked.Read(ref m_received);
+
+        public void Start(string url, string method, byte[] upload, string contentType, List<KeyValuePair<string, string>> headers)
+        {
+            m_toSend = upload != null ? upload.Length : 0;
+            WebTransfers.Began();
+            m_task = Task.Run(async () =>
+            {
+                try { await Run(url, method, upload, contentType, headers); }
+                catch (Exception e) { networkError = true; error = Describe(e); }
+                finally { m_done = true; WebTransfers.Ended(); }
+            });
+        }
+
+        static string Describe(Exception e)
+        {
+            if (e is TaskCanceledException) return "Request timeout";
+            if (e is HttpRequestException) return "Cannot connect to destination host";
+            return e.Message;
+        }
+
+        async Task Run(string url, string method, byte[] upload, string contentType, List<KeyValuePair<string, string>> headers)
+        {
+            if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri)) { networkError = true; error = "Malformed URL"; return; }
+            if (uri.IsFile)
+            {
+                string path = uri.LocalPath;
+                if (!File.Exists(path)) { networkError = true; error = "Cannot open file: " + path; return; }
+                body = await File.ReadAllBytesAsync(path);
+                Interlocked.Exchange(ref m_received, body.Length); m_total = body.Length;
+                responseCode = 200;
+                Save();
+                return;
+            }
+            using var request = new HttpRequestMessage(new HttpMethod(method ?? "GET"), uri);
+            if (upload != null)
+            {
+                request.Content = new ByteArrayContent(upload);
+                if (contentType != null) request.Content.Headers.ContentType = MediaTypeHeaderValue.Parse(contentType);
+            }
+            if (headers != null)
+                foreach (var h in headers)
+                    if (!request.Headers.TryAddWithoutValidation(h.Key, h.Value) && request.Content != null)
+                    {
+                        request.Content.Headers.Remove(h.Key);
+                        request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
+                    }
+            using HttpResponseMessage response = await WebTransfers.Client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead);
+            Interlocked.Exchange(ref m_sent, m_toSend);
+            responseCode = (long)response.StatusCode;
+            m_total = response.Content.Headers.ContentLength ?? -1;
+            var ms = new MemoryStream();
+            using (Stream s = await response.Content.ReadAsStreamAsync())
+            {
+                var buf = new byte[16384];
+                int n;
+                while ((n = await s.ReadAsync(buf, 0, buf.Length)) > 0) { ms.Write(buf, 0, n); Interlocked.Add(ref m_received, n); }
+            }
+            body = ms.ToArray();
+            if (responseCode >= 400) { httpError = true; error = "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase; }
+            else Save();
+        }
+
+        void Save()
+        {
+            if (savePath == null) return;
+            string dir = Path.GetDirectoryName(savePath);
+            if (!string.IsNullOrEmpty(dir)) Directory.CreateDirectory(dir);
+            File.WriteAllBytes(savePath, body);
+        }
+    }
+}

@@ -1,0 +1,42 @@
+// Stand-in for Unity Ads (UnityEngine.Advertisements). Not the service; written for this project's
+// scripts. No ad is ever filled: IsReady is false and Show answers ShowResult.Failed at once.
+// Calls are recorded in Calls (cleared on Engine.Reset).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Advertisements
+{
+    public enum ShowResult { Failed, Skipped, Finished }
+
+    public class ShowOptions
+    {
+        public Action<ShowResult> resultCallback { get; set; }
+    }
+
+    public static class Advertisement
+    {
+        // Stand-in only: "Initialize <id>", "IsReady <placement>", "Show <placement>".
+        public static readonly List<string> Calls = new List<string>();
+        static Advertisement() { Engine.OnReset += () => { Calls.Clear(); isInitialized = false; }; }
+
+        public static bool isInitialized { get; private set; }
+
+        public static void Initialize(string gameId, bool testMode = false)
+        {
+            Calls.Add("Initialize " + gameId);
+            isInitialized = true;
+        }
+
+        public static bool IsReady(string placementId)
+        {
+            Calls.Add("IsReady " + placementId);
+            return false;
+        }
+
+        public static void Show(string placementId, ShowOptions showOptions)
+        {
+            Calls.Add("Show " + placementId);
+            showOptions?.resultCallback?.Invoke(ShowResult.Failed);
+        }
+    }
+}
