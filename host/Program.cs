@@ -8,6 +8,7 @@
 //   --data DIR      GAME_DATA      ./savedata   Application.persistentDataPath (cache in DIR/cache)
 //   --server URL    GAME_SERVER    (none)       game server root; without it the stand-in is started
 //   --seconds N     GAME_SECONDS   20           time limit in seconds
+//   --offers FILE   GAME_OFFERS    (none)       offers the stand-in server answers (GameServer.SetOffers format)
 //   --fast                                      run frames without waiting for the clock
 using System;
 using System.Diagnostics;
@@ -32,6 +33,7 @@ public static class Program
         string data = Path.GetFullPath(Setting(args, "--data", "GAME_DATA", "savedata"));
         string server = Setting(args, "--server", "GAME_SERVER", null);
         float seconds = float.Parse(Setting(args, "--seconds", "GAME_SECONDS", "20"), CultureInfo.InvariantCulture);
+        string offers = Setting(args, "--offers", "GAME_OFFERS", null);
         bool fast = Array.IndexOf(args, "--fast") >= 0;
 
         Directory.CreateDirectory(Path.Combine(data, "cache"));
@@ -41,7 +43,7 @@ public static class Program
         GameServer ownServer = null;
         if (server == null)
         {
-            ownServer = new GameServer();
+            ownServer = new GameServer(0, offers);
             server = ownServer.Url;
         }
         Common.SITE_ROOT = server.EndsWith("/") ? server : server + "/";
@@ -70,6 +72,10 @@ public static class Program
 
             string scene = SceneManager.GetActiveScene().name;
             Console.WriteLine("Scene reached: " + scene + " (after " + time.ToString("0.00", CultureInfo.InvariantCulture) + " s)");
+            if (ownServer != null)
+                lock (ownServer.Requests)
+                    Console.WriteLine("Server requests: " + string.Join(", ", ownServer.Requests.ConvertAll(r => r.path)));
+            if (Engine.Exceptions.Count > 0) Console.WriteLine("Script exceptions: " + Engine.Exceptions.Count);
             Engine.Quit();
             return scene != "Splash" ? 0 : 1;
         }

@@ -74,7 +74,9 @@ public class LeaderboardDialog : MonoBehaviour
             _row.gameObject.SetActive(true);
             _row.GetChild(0).GetComponent<Text>().text = (i + 1).ToString();
             _row.GetChild(1).GetComponent<Text>().text = _scores.list[i]["name"].str;
-            _row.GetChild(2).GetComponent<Text>().text = _scores.list[i]["party"].str;
+            // The server names only a player-made party; the others are known by their bus id.
+            string _party = _scores.list[i]["party"].str;
+            _row.GetChild(2).GetComponent<Text>().text = _party != "" ? _party : Data.json["parties"].list[_scores.list[i]["partyId"].i]["name"].str;
             _row.GetChild(3).GetComponent<Text>().text = _scores.list[i]["score"].i.ToString();
         }
     }
