@@ -84,7 +84,7 @@ public static class SplashScene
     /// <summary>The Splash scene's objects: Canvas with the title logo and the start button (hidden
     /// until Splash.init; its onClick calls Splash.onStartClick as wired in the editor), Splash,
     /// DoOnMainThread, the persistent music object (Sounds with an AudioSource named "music") and
-    /// the push-message object (CloudMessagingUtils).</summary>
+    /// the push-message object (CloudMessagingUtils), the store (IAPUtils) and sharing (ShareUtil).</summary>
     public static Splash Build()
     {
         Canvas canvas = BuildCanvas();
@@ -111,6 +111,8 @@ public static class SplashScene
         sounds.music.clip = sounds.defaultClip;
 
         new GameObject("CloudMessagingUtils").AddComponent<CloudMessagingUtils>();
+        new GameObject("IAPUtils").AddComponent<IAPUtils>();
+        new GameObject("ShareUtil").AddComponent<ShareUtil>();
         return splash;
     }
 

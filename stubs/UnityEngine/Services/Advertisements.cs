@@ -1,5 +1,6 @@
 // Stand-in for Unity Ads (UnityEngine.Advertisements). Not the service; written for this project's
-// scripts. No ad is ever filled: IsReady is false and Show answers ShowResult.Failed at once.
+// scripts. No ad is ever filled: IsReady is false and Show answers ShowResult.Failed at once, unless a
+// test sets Advertisement.fill = true (then IsReady is true and Show answers ShowResult.Finished).
 // Calls are recorded in Calls (cleared on Engine.Reset).
 using System;
 using System.Collections.Generic;
@@ -17,9 +18,12 @@ namespace UnityEngine.Advertisements
     {
         // Stand-in only: "Initialize <id>", "IsReady <placement>", "Show <placement>".
         public static readonly List<string> Calls = new List<string>();
-        static Advertisement() { Engine.OnReset += () => { Calls.Clear(); isInitialized = false; }; }
+        static Advertisement() { Engine.OnReset += () => { Calls.Clear(); isInitialized = false; fill = false; }; }
 
         public static bool isInitialized { get; private set; }
+
+        /// <summary>Stand-in only: set by a test's own call; every placement is then filled and watched to the end.</summary>
+        public static bool fill;
 
         public static void Initialize(string gameId, bool testMode = false)
         {
@@ -30,13 +34,13 @@ namespace UnityEngine.Advertisements
         public static bool IsReady(string placementId)
         {
             Calls.Add("IsReady " + placementId);
-            return false;
+            return fill;
         }
 
         public static void Show(string placementId, ShowOptions showOptions)
         {
             Calls.Add("Show " + placementId);
-            showOptions?.resultCallback?.Invoke(ShowResult.Failed);
+            showOptions?.resultCallback?.Invoke(fill ? ShowResult.Finished : ShowResult.Failed);
         }
     }
 }
