@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -23,21 +22,13 @@ public static class Data
     private static string m_partiesWithNewKey;
 
     /// <summary>
-    /// The whole configuration. Loaded on first use; never null (an empty object if the resource
-    /// cannot be read, which is tried again on the next use).
+    /// The whole configuration, loaded on first use.
     /// </summary>
     public static JSONObject json {
         get {
             if(m_json == null)
             {
-                TextAsset _asset = Resources.Load(DATA_RESOURCE, typeof(TextAsset)) as TextAsset;
-                JSONObject _json = _asset != null ? JSONObject.Create(_asset.text) : null;
-                if(_json == null || _json.type != JSONObject.Type.OBJECT)
-                {
-                    Debug.LogError("Data: Resources/" + DATA_RESOURCE + " is missing or is not a JSON object");
-                    return new JSONObject(JSONObject.Type.OBJECT);
-                }
-                m_json = _json;
+                m_json = JSONObject.Create(((TextAsset)Resources.Load(DATA_RESOURCE, typeof(TextAsset))).text);
             }
             return m_json;
         }
@@ -52,7 +43,7 @@ public static class Data
     public static JSONObject parties {
         get {
             JSONObject _parties = json["parties"];
-            if(Common.selectedBus != NEW_PARTY_BUS || _parties == null)
+            if(Common.selectedBus != NEW_PARTY_BUS)
             {
                 return _parties;
             }
@@ -136,13 +127,7 @@ public static class Data
     /// </summary>
     private static string newPartyColor {
         get {
-            JSONObject _colors = json["partyCreator"] != null ? json["partyCreator"]["colors"] : null;
-            if(_colors == null || _colors.Count == 0)
-            {
-                return "FFFFFF";
-            }
-            int _id = Math.Max(0, Math.Min(PartyCreator.selectedColor1, _colors.Count - 1));
-            return _colors.list[_id].str;
+            return json["partyCreator"]["colors"].list[PartyCreator.selectedColor1].str;
         }
     }
 
@@ -167,15 +152,11 @@ public static class Data
     /// </summary>
     public static bool checkPartyName(string _name)
     {
-        if(_name == null)
-        {
-            return false;
-        }
         string _wanted = comparableName(_name);
         JSONObject _parties = json["parties"];
-        for(int i = 0; _parties != null && i < _parties.Count; i++)
+        for(int i = 0; i < _parties.Count; i++)
         {
-            if(_parties.list[i]["name"] != null && comparableName(_parties.list[i]["name"].str) == _wanted)
+            if(comparableName(_parties.list[i]["name"].str) == _wanted)
             {
                 return true;
             }
@@ -185,65 +166,32 @@ public static class Data
 
     private static string comparableName(string _name)
     {
-        if(_name == null)
-        {
-            return string.Empty;
-        }
         return _name.Trim().Normalize().Replace("ı", "I").Replace("i", "İ").ToUpperInvariant();
     }
 
     /// <summary>
-    /// The message text of a key (messages in Data.json). Never null: an unknown key answers the
-    /// key itself.
+    /// The message text of a key (messages in Data.json).
     /// </summary>
     public static string getMsg(string _key)
     {
-        JSONObject _messages = json["messages"];
-        JSONObject _msg = _messages != null && _key != null ? _messages[_key] : null;
-        if(_msg != null && _msg.str != null)
-        {
-            return _msg.str;
-        }
-        Debug.LogWarning("Data: no message for " + _key);
-        return _key ?? string.Empty;
+        return json["messages"][_key].str;
     }
 
     /// <summary>
-    /// The value of a key for the current race / rally level (levels[Common.selectedLevel], kept
-    /// inside the table). Null when the level has no such key.
+    /// The value of a key for the current race / rally level (levels[Common.selectedLevel]).
     /// </summary>
     public static JSONObject levelsJson(string _key)
     {
-        JSONObject _levels = json["levels"];
-        if(_levels == null || _levels.Count == 0)
-        {
-            return null;
-        }
-        int _level = Math.Max(0, Math.Min(Common.selectedLevel, _levels.Count - 1));
-        return _levels.list[_level][_key];
+        return json["levels"].list[Common.selectedLevel][_key];
     }
 
     /// <summary>
-    /// One row of cars for the race: 4 lanes, 1 = a car in that lane. Picked at random from the
-    /// rows of this traffic value (lanes[traffic], kept inside the table). Never null; without a
-    /// table the row is empty.
+    /// One row of cars for the race: 4 lanes, 1 = a car in that lane, picked at random from the
+    /// rows of this traffic value (lanes[traffic]).
     /// </summary>
     public static JSONObject getLanes(int _traffic)
     {
-        JSONObject _table = json["lanes"];
-        if(_table != null && _table.Count > 0)
-        {
-            JSONObject _rows = _table.list[Math.Max(0, Math.Min(_traffic, _table.Count - 1))];
-            if(_rows.Count > 0)
-            {
-                return _rows.list[UnityEngine.Random.Range(0, _rows.Count)].Copy();
-            }
-        }
-        JSONObject _emptyRow = new JSONObject(JSONObject.Type.ARRAY);
-        for(int i = 0; i < 4; i++)
-        {
-            _emptyRow.Add(0);
-        }
-        return _emptyRow;
+        JSONObject _rows = json["lanes"].list[_traffic];
+        return _rows.list[UnityEngine.Random.Range(0, _rows.Count)];
     }
 }

@@ -12,7 +12,7 @@ using System.Text;
 /// </summary>
 public static class Encryption
 {
-    private const string PASSPHRASE = "secim-yarisi/yeti-games/2018";
+    private const string PASSPHRASE = "campaign/prefs-and-server/2018";
     private const int CHECK_LENGTH = 4;
 
     private static readonly byte[] key;

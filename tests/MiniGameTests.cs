@@ -64,13 +64,13 @@ public class MiniGameTests : GameTest
     {
         Kit.Open("Miting", () => BuildMiting());
         MitingManager m = MitingManager.instance;
-        Engine.RunUntil(() =>
+        Assert.True(Engine.RunUntil(() =>
         {
             PromterItem item = m.promterItemRoot.GetComponentsInChildren<PromterItem>().FirstOrDefault(i => !i.isChecked);
             if (m.hintButton.interactable && item != null)
                 m.promterButtonRoot.GetComponentsInChildren<PromterButton>().First(b => (b.itemId == item.itemId) == right).onClick();
             return Kit.Open<GameOver>() != null || Kit.Open<MessageDialog>() != null;
-        }, 120);
+        }, 120));
         Engine.Run(0.6f);
         return m;
     }
@@ -81,13 +81,13 @@ public class MiniGameTests : GameTest
     {
         Kit.Open("TVShow", () => BuildTV());
         TV tv = TV.instance;
-        Engine.RunUntil(() =>
+        Assert.True(Engine.RunUntil(() =>
         {
             if (Kit.Open<MessageDialog>() != null && tv.gameEndState && !tv.finishPanel.activeSelf) Kit.Answer(true);
             TVitem item = tv.allItems.FirstOrDefault(i => i != null && i.selectedItemId >= 0);
             if (answer && item != null) tv.onAnswerClick(item.selectedItemId);
             return Kit.Open<GameOver>() != null || (tv.finishPanel.activeSelf && Kit.Open<MessageDialog>() != null);
-        }, 150);
+        }, 150));
         Engine.Run(0.6f);
         return tv;
     }
@@ -103,16 +103,16 @@ public class MiniGameTests : GameTest
             hit = new RaycastHit { collider = target ? target.GetComponent<BoxCollider>() : null };
             return target != null;
         };
-        Engine.RunUntil(() => Kit.Open<MessageDialog>() != null, 5);
+        Assert.True(Engine.RunUntil(() => Kit.Open<MessageDialog>() != null, 5));
         Engine.Run(0.5f);
         Kit.Answer(true);
-        Engine.RunUntil(() =>
+        Assert.True(Engine.RunUntil(() =>
         {
             Input.SetMouseButton(0, false);
             target = hammer ? Object.FindObjectsOfType<Muhalif>().FirstOrDefault(m => m.GetComponent<BoxCollider>().enabled && !m.isSupporter) : null;
             if (target) Input.SetMouseButton(0, true);
             return Kit.Open<GameOver>() != null;
-        }, 80);
+        }, 80));
         Engine.Run(0.6f);
         return board;
     }

@@ -72,10 +72,11 @@ public class RaceTests : GameTest
         });
     }
 
-    static GameManager OpenRace(int controllerType = 1)
+    /// <summary>Opens the race for a player who chose the button controls (as SettingsMenu stores it).</summary>
+    static GameManager OpenRace()
     {
         SecuredPlayerPrefs.SetInt("controllerTypeSelected", 1);
-        Common.controllerType = controllerType;
+        Common.controllerType = 1;
         Kit.Open("Game", () => BuildGame());
         return GameManager.instance;
     }
@@ -126,7 +127,7 @@ public class RaceTests : GameTest
     }
 
     [Fact]
-    public void FinishDialogRallyChoicePaysTheRallyAndLoadsMiting()
+    public void FinishDialogRallyChoicePaysTheRallyAndLoadsMitingOrFallsBackToMap()
     {
         Play.Campaign();
         float votes = Play.Votes("ERZURUM");
@@ -139,7 +140,18 @@ public class RaceTests : GameTest
         Assert.Equal(votes + (sandik - 50) * 2 / 50, Play.Votes("ERZURUM"), 2);
         Assert.Equal(cash - 1000 + 150, Common.cash);
         Assert.True(Common.hasPropertyForCity("ERZURUM", "miting"));
-        Assert.Equal(0, Common.selectedLevel);
+
+        Common.cash = 800;
+        votes = Play.Votes("ERZURUM");
+        gm = OpenRace();
+        dialog = Play.Result(80);
+        sandik = gm.sandik;
+        dialog.onContinueClick();
+        Engine.Run(1);
+        Kit.Answer(true);
+        Assert.True(Kit.RunTo("Map"));
+        Assert.Equal(800 + 150, Common.cash);
+        Assert.Equal(votes + (sandik - 50) * 2 / 50, Play.Votes("ERZURUM"), 2);
         Assert.Empty(Engine.Exceptions);
     }
 

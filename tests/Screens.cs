@@ -186,7 +186,7 @@ public static class Screens
         Splash splash = null;
         Kit.Open("Splash", () => splash = SplashScene.Build());
         var watch = System.Diagnostics.Stopwatch.StartNew();
-        while (DoOnMainThread.ExecuteOnMainThread.Count == 0 && !splash.startButton.activeSelf && watch.ElapsedMilliseconds < 5000)
+        while (DoOnMainThread.ExecuteOnMainThread.Count == 0 && !splash.startButton.activeSelf && watch.ElapsedMilliseconds < 10000)
             System.Threading.Thread.Sleep(1);
         return splash;
     }

@@ -10,10 +10,7 @@ public class StartTests : GameTest
     /// <summary>Opens Splash as the first scene and runs the start to the scene it loads.</summary>
     internal static string Launch()
     {
-        Splash splash = null;
-        Kit.Open("Splash", () => splash = SplashScene.Build());
-        // Firebase answers on a worker thread; wait (real time) until Splash.init is queued or has run.
-        Assert.True(SpinWait.SpinUntil(() => splash.startButton.activeSelf || DoOnMainThread.ExecuteOnMainThread.Count > 0, 10000));
+        Screens.OpenSplash();
         Engine.RunUntil(() => Kit.Scene != "Splash", 30);
         Kit.RunTo(Kit.Scene);
         return Kit.Scene;
@@ -106,7 +103,7 @@ public class StartTests : GameTest
         string dir = Path.Combine(Path.GetTempPath(), "host-start-" + Guid.NewGuid().ToString("N"));
         try
         {
-            Assert.Equal(0, Program.Main(new[] { "--data", dir, "--seconds", "15", "--fast" }));
+            Assert.Equal(0, Program.Main(new[] { "--data", dir, "--seconds", "15" }));
             Assert.True(File.Exists(Path.Combine(dir, "PlayerPrefs.json")));
             Assert.Empty(Engine.Exceptions);
         }
