@@ -75,6 +75,8 @@ public static class Program
             if (ownServer != null)
                 lock (ownServer.Requests)
                     Console.WriteLine("Server requests: " + string.Join(", ", ownServer.Requests.ConvertAll(r => r.path)));
+            Console.WriteLine("Analytics events: " + string.Join(", ", Firebase.Analytics.FirebaseAnalytics.Events.ConvertAll(e => e.name)));
+            Console.WriteLine("Budget sent by the server at login: " + Common.sentButce);
             if (Engine.Exceptions.Count > 0) Console.WriteLine("Script exceptions: " + Engine.Exceptions.Count);
             Engine.Quit();
             return scene != "Splash" ? 0 : 1;

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Threading;
 using Firebase.Analytics;
 using UnityEngine;
 using Xunit;
