@@ -13,7 +13,7 @@ public class NativeShare
     public readonly List<string> files = new List<string>();
     public string subject = "", text = "";
 
-    public NativeShare AddFile(string filePath, string mime = null) { files.Add(filePath); return this; }
+    public NativeShare AddFile(string filePath) { files.Add(filePath); return this; }
     public NativeShare SetSubject(string subject) { this.subject = subject; return this; }
     public NativeShare SetText(string text) { this.text = text; return this; }
     public void Share() => Shared.Add(this);

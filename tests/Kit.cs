@@ -12,7 +12,7 @@ using Object = UnityEngine.Object;
 
 public abstract class GameTest
 {
-    /// <summary>Each test starts from a clean engine, cleared prefs and fresh game statics.</summary>
+    /// <summary>Each test starts from a clean engine, cleared prefs, fresh game statics and the same random numbers.</summary>
     protected GameTest() { Kit.Fresh(); }
 }
 
@@ -29,6 +29,7 @@ public static class Kit
     public static void Fresh()
     {
         Engine.Reset();
+        UnityEngine.Random.InitState(1);
         ResetStatics(typeof(Common).Assembly);
         Common.SITE_ROOT = Server.Url;
         lock (Server.Scores) Server.Scores.Clear();

@@ -5,17 +5,15 @@
 // Records and subscribers are cleared on Engine.Reset.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading.Tasks;
 using UnityEngine;
 
 namespace Firebase
 {
-    public enum DependencyStatus { Available, UnavailableDisabled, UnavailableInvalid, UnavilableMissing, UnavailablePermission, UnavailableUpdaterequired, UnavailableUpdating, UnavailableOther }
+    public enum DependencyStatus { Available }
 
     public sealed class FirebaseApp
     {
-        public static FirebaseApp DefaultInstance { get; } = new FirebaseApp();
         public static Task<DependencyStatus> CheckAndFixDependenciesAsync() => Task.FromResult(DependencyStatus.Available);
     }
 }
@@ -30,7 +28,6 @@ namespace Firebase.Analytics
         // Stand-in only.
         public string Name { get; }
         public object Value { get; }
-        public override string ToString() => Name + "=" + Convert.ToString(Value, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public static class FirebaseAnalytics
@@ -41,7 +38,6 @@ namespace Firebase.Analytics
         {
             public string name;
             public Dictionary<string, object> parameters;
-            public override string ToString() => name + "(" + string.Join(", ", parameters.Select(p => p.Key + "=" + p.Value)) + ")";
         }
 
         // Stand-in only: the events logged, in order, and the user properties set.
@@ -49,11 +45,10 @@ namespace Firebase.Analytics
         public static readonly Dictionary<string, string> UserProperties = new Dictionary<string, string>();
         static FirebaseAnalytics() { Engine.OnReset += () => { Events.Clear(); UserProperties.Clear(); }; }
 
-        public static void LogEvent(string name) => LogEvent(name, new Parameter[0]);
-        public static void LogEvent(string name, params Parameter[] parameters)
+        public static void LogEvent(string name, Parameter[] parameters)
         {
             var d = new Dictionary<string, object>();
-            foreach (Parameter p in parameters ?? new Parameter[0]) d[p.Name] = p.Value;
+            foreach (Parameter p in parameters) d[p.Name] = p.Value;
             Events.Add(new Event { name = name, parameters = d });
         }
 
@@ -66,8 +61,6 @@ namespace Firebase.Messaging
     public class FirebaseMessage
     {
         public string From { get; set; }
-        public string MessageId { get; set; }
-        public IDictionary<string, string> Data { get; set; } = new Dictionary<string, string>();
     }
 
     public sealed class TokenReceivedEventArgs : EventArgs

@@ -24,7 +24,6 @@ public class GameServer : IDisposable
         public string leader;   // leaderName
         public string party;    // short name of the custom party (bus 11, from partyData), else ""
         public int partyId;     // selected bus
-        public string deviceId;
         public int gameId;
     }
 
@@ -37,7 +36,6 @@ public class GameServer : IDisposable
 
     /// <summary>"http://127.0.0.1:PORT/", the value for Common.SITE_ROOT.</summary>
     public string Url { get; private set; }
-    public int Port { get; private set; }
 
     /// <summary>validatePurchase.php answers validated "true" only while this is set.</summary>
     public volatile bool validatePurchase;
@@ -62,14 +60,12 @@ public class GameServer : IDisposable
         {
             int p = port != 0 ? port : FreePort();
             var l = new HttpListener();
-            l.Prefixes.Add("http://127.0.0.1:" + p + "/");
+            l.Prefixes.Add(Url = "http://127.0.0.1:" + p + "/");
             try { l.Start(); }
             catch (HttpListenerException) when (port == 0 && attempt < 10) { l.Close(); continue; }
             listener = l;
-            Port = p;
             break;
         }
-        Url = "http://127.0.0.1:" + Port + "/";
         thread = new Thread(Serve) { IsBackground = true, Name = "GameServer" };
         thread.Start();
     }
@@ -119,10 +115,10 @@ public class GameServer : IDisposable
 
         string body;
         using (var r = new StreamReader(ctx.Request.InputStream, Encoding.UTF8)) body = r.ReadToEnd();
-        string data = FormField(body, "data") ?? FormField(ctx.Request.Url.Query.TrimStart('?'), "data");
+        string data = FormField(body, "data");
         string json = data == null ? "" : Encryption.Decrypt(data);
         lock (Requests) Requests.Add(new Received { path = pathAndQuery, json = json });
-        JSONObject req = string.IsNullOrEmpty(json) ? new JSONObject(JSONObject.Type.OBJECT) : new JSONObject(json);
+        JSONObject req = new JSONObject(json);
 
         string answer;
         switch (path)
@@ -154,7 +150,7 @@ public class GameServer : IDisposable
                 JsonNode offer = FindOfferByValidateLink(pathAndQuery);
                 if (offer == null) { Send(ctx, 404, "text/plain", new byte[0]); return; }
                 string valid = offer["valid"]?.ToString();
-                answer = "{\"validated\":\"" + (valid == "true" || valid == "True" ? "true" : "false") + "\"}";
+                answer = "{\"validated\":\"" + (valid == "true" ? "true" : "false") + "\"}";
                 break;
         }
         Send(ctx, 200, "text/plain; charset=utf-8", answer == null ? new byte[0] : Encoding.UTF8.GetBytes(Encryption.Encrypt(answer)));
@@ -171,7 +167,6 @@ public class GameServer : IDisposable
             leader = Str(req, "leaderName"),
             party = party.Length >= 4 ? party[3] : "",
             partyId = Int(req, "partyId"),
-            deviceId = Str(req, "deviceId"),
             gameId = Int(req, "gameId"),
         };
         lock (Scores) Scores.Add(s);
@@ -235,24 +230,18 @@ public class GameServer : IDisposable
 
     private static string Str(JSONObject o, string key)
     {
-        JSONObject v = o.HasField(key) ? o[key] : null;
+        JSONObject v = o[key];
         if (v == null) return "";
-        return v.type == JSONObject.Type.STRING ? (v.str ?? "") : v.ToString();
+        return v.type == JSONObject.Type.STRING ? v.str : v.ToString();
     }
 
-    private static int Int(JSONObject o, string key)
-    {
-        JSONObject v = o.HasField(key) ? o[key] : null;
-        if (v == null) return 0;
-        if (v.type == JSONObject.Type.STRING) { int.TryParse(v.str, out int r); return r; }
-        return v.i;
-    }
+    private static int Int(JSONObject o, string key) => o[key]?.i ?? 0;
 
     /// <summary>A reply string may not hold '"' or '\' (Regex.Unescape runs over the whole reply).</summary>
     private static string Clean(string s)
     {
         var sb = new StringBuilder();
-        foreach (char c in s ?? "")
+        foreach (char c in s)
         {
             if (c == '"') sb.Append('\'');
             else if (c != '\\' && c >= ' ') sb.Append(c);

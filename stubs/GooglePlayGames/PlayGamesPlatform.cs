@@ -1,7 +1,7 @@
 // Stand-in for Google Play Games Services for Unity (GooglePlayGames, GooglePlayGames.BasicApi). Not
-// the plugin; written for this project's scripts. It signs nobody in unless a test sets
-// UnityEngine.SocialPlatforms.SocialStandIn.signIn = true, and records its calls in
-// SocialStandIn.Calls (shared with the UnityEngine.Social stand-in).
+// the plugin; written for this project's scripts. It signs nobody in unless a test sets signIn:
+// Authenticate and ReportScore answer that, LoadScores answers no scores, and the other calls do nothing.
+using System;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using GooglePlayGames.BasicApi;
@@ -19,34 +19,27 @@ namespace GooglePlayGames.BasicApi
 
 namespace GooglePlayGames
 {
-    public class PlayGamesPlatform : Local
+    public class PlayGamesPlatform : ISocialPlatform, ILocalUser
     {
-        static PlayGamesPlatform s_Instance;
-        static PlayGamesPlatform() { Engine.OnReset += () => { s_Instance = null; DebugLogEnabled = false; }; }
+        public static bool DebugLogEnabled;
 
-        public static bool DebugLogEnabled { get; set; }
-        public static PlayGamesPlatform Instance => s_Instance ?? (s_Instance = new PlayGamesPlatform());
+        /// <summary>Stand-in only: set by a test's own call; cleared by Engine.Reset.</summary>
+        public static bool signIn;
 
-        public static void InitializeInstance(PlayGamesClientConfiguration configuration)
-        {
-            SocialStandIn.Calls.Add("PlayGames.InitializeInstance");
-            s_Instance = new PlayGamesPlatform();
-        }
+        static PlayGamesPlatform() { Engine.OnReset += () => signIn = false; }
+        public static PlayGamesPlatform Instance { get; } = new PlayGamesPlatform();
+
+        public static void InitializeInstance(PlayGamesClientConfiguration configuration) { }
 
         // Makes Play Games the platform behind UnityEngine.Social.
-        public static PlayGamesPlatform Activate()
-        {
-            SocialStandIn.Calls.Add("PlayGames.Activate");
-            Social.Active = Instance;
-            return Instance;
-        }
+        public static void Activate() { Social.Active = Instance; }
 
-        public void SignOut()
-        {
-            SocialStandIn.Calls.Add("SignOut");
-            ((SocialStandIn.StandInUser)localUser).authenticated = false;
-        }
+        public ILocalUser localUser => this;
+        public void Authenticate(Action<bool> callback) => callback(signIn);
+        public void ReportScore(long score, string board, Action<bool> callback) => callback(signIn);
+        public void LoadScores(string leaderboardID, Action<IScore[]> callback) => callback(new IScore[0]);
 
-        public void ShowLeaderboardUI(string leaderboardId) => SocialStandIn.Calls.Add("ShowLeaderboardUI " + leaderboardId);
+        public void SignOut() { }
+        public void ShowLeaderboardUI(string leaderboardId) { }
     }
 }

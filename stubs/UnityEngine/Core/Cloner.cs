@@ -25,7 +25,7 @@ namespace UnityEngine
             public int GetHashCode(object o) => RuntimeHelpers.GetHashCode(o);
         }
 
-        internal static Object Instantiate(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
+        internal static Object Instantiate(Object original, Transform parent)
         {
             if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             var map = new Dictionary<object, object>(new RefEq());
@@ -35,7 +35,6 @@ namespace UnityEngine
                 Object copy = (Object)NewInstance(original.GetType());
                 map[original] = copy;
                 CopyFields(original, copy, original.GetType(), typeof(Object), map);
-                copy.hideFlags = original.hideFlags;
                 copy.name = original.name + "(Clone)";
                 return copy;
             }
@@ -45,11 +44,9 @@ namespace UnityEngine
             var clones = new List<GameObject>(src.Count);
             foreach (GameObject g in src)
             {
-                GameObject c = GameObject.CreateBare(g.name, g.m_transform.GetType());
+                GameObject c = new GameObject(g.name, false, g.m_transform is RectTransform);   // bare: no lifecycle yet
                 c.m_activeSelf = g.m_activeSelf;
                 c.tag = g.tag;
-                c.layer = g.layer;
-                c.isStatic = g.isStatic;
                 map[g] = c;
                 map[g.m_transform] = c.m_transform;
                 foreach (Component comp in g.m_components)
@@ -70,13 +67,7 @@ namespace UnityEngine
                 ct.m_localPosition = st.m_localPosition;
                 ct.m_localRotation = st.m_localRotation;
                 ct.m_localScale = st.m_localScale;
-                if (st is RectTransform sr && ct is RectTransform cr)
-                {
-                    cr.m_anchorMin = sr.m_anchorMin;
-                    cr.m_anchorMax = sr.m_anchorMax;
-                    cr.m_pivot = sr.m_pivot;
-                    cr.m_sizeDelta = sr.m_sizeDelta;
-                }
+                if (st is RectTransform sr && ct is RectTransform cr) cr.m_sizeDelta = sr.m_sizeDelta;
             }
 
             // 3. The fields of every component.
@@ -86,7 +77,6 @@ namespace UnityEngine
                     if (comp is Transform || comp.m_destroyed) continue;
                     var cc = (Component)map[comp];
                     if (comp is Behaviour b) ((Behaviour)cc).m_enabled = b.m_enabled;
-                    cc.hideFlags = comp.hideFlags;
                     CopyFields(comp, cc, comp.GetType(), StopType(comp), map);
                 }
 
@@ -94,13 +84,7 @@ namespace UnityEngine
             GameObject root = clones[0];
             root.name = srcRoot.name + "(Clone)";
             Transform rt = root.m_transform, srt = srcRoot.m_transform;
-            if (position.HasValue)
-            {
-                rt.Attach(parent, -1);
-                rt.position = position.Value;
-                rt.rotation = rotation ?? Quaternion.identity;
-            }
-            else if (!(parent is null) && worldPositionStays || parent is null && !(srt.m_parent is null))
+            if (parent is null && !(srt.m_parent is null))
             {
                 Vector3 wp = srt.position; Quaternion wr = srt.rotation; Vector3 ws = srt.lossyScale;
                 rt.Attach(parent, -1);
@@ -128,9 +112,7 @@ namespace UnityEngine
                 try { return Activator.CreateInstance(t, true); }
                 catch (Exception) { }
             }
-            object o = RuntimeHelpers.GetUninitializedObject(t);
-            if (o is Object uo) uo.AssignNewId();
-            return o;
+            return RuntimeHelpers.GetUninitializedObject(t);
         }
 
         // Copies the fields declared by type and its bases, stopping before stopAt.
@@ -198,14 +180,6 @@ namespace UnityEngine
                 map[v] = nl;
                 foreach (object e in src) nl.Add(CloneValue(e, stubRule, map, out _));
                 return nl;
-            }
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Dictionary<,>))
-            {
-                var src = (IDictionary)v;
-                var nd = (IDictionary)Activator.CreateInstance(t);
-                map[v] = nd;
-                foreach (DictionaryEntry e in src) nd[CloneValue(e.Key, stubRule, map, out _)] = CloneValue(e.Value, stubRule, map, out _);
-                return nd;
             }
             if (t.Assembly == CoreLib || t.Namespace != null && t.Namespace.StartsWith("System")) return v;   // shared
             if (!stubRule && !t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != StubAssembly)

@@ -1,6 +1,6 @@
-// Stand-in for the Unity engine (UnityEngine): coroutines, yield instructions, AsyncOperation and
-// Invoke/InvokeRepeating. Not the engine; written for this project's scripts. The player loop (Engine)
-// resumes coroutines after Update (WaitForEndOfFrame after LateUpdate) and runs due Invokes after them.
+// Stand-in for the Unity engine (UnityEngine): coroutines, yield instructions and AsyncOperation.
+// Not the engine; written for this project's scripts. The player loop (Engine) resumes coroutines
+// after Update (WaitForEndOfFrame after LateUpdate).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,20 +16,16 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
-    public abstract class CustomYieldInstruction : IEnumerator
+    public abstract class CustomYieldInstruction
     {
         public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public virtual void Reset() { }
     }
 
     public class WaitForSecondsRealtime : CustomYieldInstruction
     {
         float m_until = -1f;
-        public float waitTime { get; set; }
+        readonly float waitTime;
         public WaitForSecondsRealtime(float time) { waitTime = time; }
         public override bool keepWaiting
         {
@@ -41,7 +37,6 @@ namespace UnityEngine
                 return false;
             }
         }
-        public override void Reset() { m_until = -1f; }
     }
 
     public sealed class WaitUntil : CustomYieldInstruction
@@ -51,19 +46,11 @@ namespace UnityEngine
         public override bool keepWaiting => !m_Predicate();
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => m_Predicate();
-    }
-
     /// <summary>A running coroutine (what StartCoroutine returns).</summary>
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_owner;
         internal IEnumerator m_routine;
-        internal string m_methodName;
         internal object m_wait;            // what it waits on (after a yield)
         internal int m_resumeFrame;        // not before this frame
         internal float m_resumeTime;       // WaitForSeconds: not before this Time.time
@@ -81,25 +68,14 @@ namespace UnityEngine
         internal bool m_isDone;
         internal float m_progress;
 
-        public virtual bool isDone => m_isDone;
-        public virtual float progress => m_progress;
+        public bool isDone => m_isDone;
+        public float progress => m_progress;
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-
-        public event Action<AsyncOperation> completed
-        {
-            add { if (m_isDone) value?.Invoke(this); else m_completed += value; }
-            remove { m_completed -= value; }
-        }
-        Action<AsyncOperation> m_completed;
 
         internal void Complete()
         {
             m_progress = 1f;
             m_isDone = true;
-            Action<AsyncOperation> c = m_completed;
-            m_completed = null;
-            try { c?.Invoke(this); } catch (Exception e) { Engine.ReportException(e); }
         }
     }
 
@@ -110,7 +86,7 @@ namespace UnityEngine
 
         internal static void Clear() { s_running.Clear(); s_inEndOfFrame = false; }
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
             if (owner.m_destroyed) return null;
             if (!owner.gameObject.activeInHierarchy)
@@ -118,7 +94,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { m_owner = owner, m_routine = routine, m_methodName = methodName };
+            var c = new Coroutine { m_owner = owner, m_routine = routine };
             s_running.Add(c);
             Step(c);
             return c;
@@ -171,7 +147,7 @@ namespace UnityEngine
                             return;
                         }
                     default:
-                        return;                            // null, WaitForFixedUpdate or anything else: next frame
+                        return;                            // null or anything else: next frame
                 }
             }
         }
@@ -261,66 +237,10 @@ namespace UnityEngine
         {
             if (routine.m_owner == owner) Kill(Top(routine));
         }
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine c in s_running.ToArray())
-                if (!c.m_done && c.m_owner == owner && ReferenceEquals(c.m_routine, routine)) Kill(Top(c));
-        }
-        internal static void Stop(MonoBehaviour owner, string methodName)
-        {
-            foreach (Coroutine c in s_running.ToArray())
-                if (!c.m_done && c.m_owner == owner && c.m_methodName == methodName) Kill(c);
-        }
         internal static void StopAll(MonoBehaviour owner)
         {
             foreach (Coroutine c in s_running.ToArray())
                 if (!c.m_done && ReferenceEquals(c.m_owner, owner)) Kill(c);
-        }
-    }
-
-    internal static class Invocations
-    {
-        sealed class Entry { public MonoBehaviour owner; public string method; public float due; public float rate; public bool cancelled; }
-        static readonly List<Entry> s_entries = new List<Entry>();
-
-        internal static void Clear() => s_entries.Clear();
-
-        internal static void Add(MonoBehaviour owner, string method, float time, float rate)
-        {
-            if (owner.m_destroyed || string.IsNullOrEmpty(method)) return;
-            s_entries.Add(new Entry { owner = owner, method = method, due = Time.time + Math.Max(0f, time), rate = rate });
-        }
-
-        internal static void Cancel(MonoBehaviour owner, string method)
-        {
-            foreach (Entry e in s_entries)
-                if (ReferenceEquals(e.owner, owner) && (method == null || e.method == method)) e.cancelled = true;
-            s_entries.RemoveAll(e => e.cancelled);
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            foreach (Entry e in s_entries)
-                if (!e.cancelled && ReferenceEquals(e.owner, owner) && (method == null || e.method == method)) return true;
-            return false;
-        }
-
-        internal static void RunFrame()
-        {
-            foreach (Entry e in s_entries.ToArray())
-            {
-                if (e.cancelled) continue;
-                if (e.owner.m_destroyed) { e.cancelled = true; continue; }
-                if (Time.time + 1e-5f < e.due) continue;
-                if (e.rate > 0f) e.due += e.rate; else e.cancelled = true;
-                Engine.CallByName(e.owner, e.method, null, out bool found);
-                if (!found)
-                {
-                    Debug.LogError("Trying to Invoke method: " + e.owner.GetType().Name + "." + e.method + " couldn't be called.");
-                    e.cancelled = true;
-                }
-            }
-            s_entries.RemoveAll(e => e.cancelled);
         }
     }
 }

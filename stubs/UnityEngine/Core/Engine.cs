@@ -19,7 +19,7 @@ namespace UnityEngine
         /// <summary>Called with the scene name after a scene load cleared the old objects; builds that scene's objects.</summary>
         public static Action<string> SceneBuilder;
 
-        /// <summary>Raised each frame after coroutines and Invoke, before LateUpdate: (Time.deltaTime, Time.unscaledDeltaTime).</summary>
+        /// <summary>Raised each frame after coroutines, before LateUpdate: (Time.deltaTime, Time.unscaledDeltaTime).</summary>
         public static event Action<float, float> TweenStep;
 
         /// <summary>Stand-in only: exceptions thrown by scripts inside the player loop (logged and swallowed, as the engine does).</summary>
@@ -45,14 +45,12 @@ namespace UnityEngine
             s_quitDone = false;
             s_fixedAccumulator = 0.0;
             Coroutines.Clear();
-            Invocations.Clear();
             SceneManager.ResetState();
             SceneBuilder = null;
             Time.ResetState();
             PlayerPrefs.ResetState();
             Input.ResetState();
             Application.ResetState();
-            Screen.ResetState();
             Resources.ResetState();
             Physics.ResetState();
             Exceptions.Clear();
@@ -72,7 +70,6 @@ namespace UnityEngine
                 RunFixedSteps();
                 ForEachBehaviour(Msg.Update);
                 Coroutines.RunFrame();
-                Invocations.RunFrame();
                 try { TweenStep?.Invoke(Time.deltaTime, Time.unscaledDeltaTime); }
                 catch (Exception e) { ReportException(e); }
                 ForEachBehaviour(Msg.LateUpdate);
@@ -104,7 +101,7 @@ namespace UnityEngine
 
         /// <summary>A GameObject that is an asset (prefab): no lifecycle messages, not found by Find/FindObjectsOfType,
         /// kept by scene loads. Children parented under it are assets too; Instantiate makes a live copy.</summary>
-        public static GameObject Asset(string name) => new GameObject(name, true, null);
+        public static GameObject Asset(string name) => new GameObject(name, true, false);
 
         /// <summary>Resources.Load(path, typeof(GameObject)) / Load&lt;GameObject&gt; answer this asset.</summary>
         public static void RegisterPrefab(string resourcePath, GameObject asset) => s_prefabs[resourcePath] = asset;
@@ -127,13 +124,6 @@ namespace UnityEngine
                 if (!b.m_destroyed && b.m_gameObject.activeInHierarchy) Call(b, Msg.OnApplicationPause, new object[] { paused });
         }
 
-        /// <summary>Stand-in only: the app gains (true) or loses (false) focus: OnApplicationFocus to every live script.</summary>
-        public static void ApplicationFocus(bool focus)
-        {
-            foreach (Behaviour b in s_behaviours.ToArray())
-                if (!b.m_destroyed && b.m_gameObject.activeInHierarchy) Call(b, Msg.OnApplicationFocus, new object[] { focus });
-        }
-
         /// <summary>Stand-in only: true while Frame is running.</summary>
         public static bool InFrame => s_inFrame;
 
@@ -141,7 +131,7 @@ namespace UnityEngine
 
         static readonly List<GameObject> s_objects = new List<GameObject>();
         static readonly List<Behaviour> s_behaviours = new List<Behaviour>();
-        static readonly List<KeyValuePair<Object, float>> s_pendingDestroy = new List<KeyValuePair<Object, float>>();
+        static readonly List<Object> s_pendingDestroy = new List<Object>();
         internal static readonly Dictionary<string, GameObject> s_prefabs = new Dictionary<string, GameObject>();
         static bool s_inFrame, s_quitDone;
         static double s_fixedAccumulator;
@@ -229,24 +219,12 @@ namespace UnityEngine
             return list;
         }
 
-        internal static int RootIndex(Transform t)
-        {
-            int i = 0;
-            foreach (GameObject go in s_objects)
-            {
-                if (go.m_destroyed || !(go.m_transform.m_parent is null)) continue;
-                if (ReferenceEquals(go.m_transform, t)) return i;
-                i++;
-            }
-            return -1;
-        }
-
-        internal static List<Object> FindLive(Type type, bool includeInactive)
+        internal static List<Object> FindLive(Type type)
         {
             var found = new List<Object>();
             foreach (GameObject go in LiveObjects())
             {
-                if (!includeInactive && !go.activeInHierarchy) continue;
+                if (!go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go)) found.Add(go);
                 foreach (Component c in go.m_components)
                     if (!c.m_destroyed && type.IsInstanceOfType(c)) found.Add(c);
@@ -305,7 +283,6 @@ namespace UnityEngine
         static void RunFixedSteps()
         {
             float step = Time.fixedDeltaTime;
-            if (step <= 0f) return;
             s_fixedAccumulator = Math.Min(s_fixedAccumulator + Time.deltaTime, Time.maximumDeltaTime);
             while (s_fixedAccumulator >= step - 1e-6)
             {
@@ -327,21 +304,14 @@ namespace UnityEngine
         }
 
         // ---- destroying ----
-        internal static void ScheduleDestroy(Object obj, float t)
-        {
-            s_pendingDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + Math.Max(0f, t)));
-        }
+        internal static void ScheduleDestroy(Object obj) => s_pendingDestroy.Add(obj);
 
         static void ProcessDestroys()
         {
             for (int round = 0; round < 16 && s_pendingDestroy.Count > 0; round++)
             {
-                var due = new List<Object>();
-                for (int i = 0; i < s_pendingDestroy.Count; i++)
-                {
-                    if (s_pendingDestroy[i].Value <= Time.time + 1e-5f) { due.Add(s_pendingDestroy[i].Key); s_pendingDestroy.RemoveAt(i); i--; }
-                }
-                if (due.Count == 0) break;
+                Object[] due = s_pendingDestroy.ToArray();
+                s_pendingDestroy.Clear();
                 foreach (Object o in due) DestroyNow(o);
             }
         }
@@ -369,9 +339,9 @@ namespace UnityEngine
         static void EndBehaviour(Behaviour b)
         {
             if (b.m_onEnabled) { b.m_onEnabled = false; Call(b, Msg.OnDisable, null); }
-            if (b is MonoBehaviour mb) { Coroutines.StopAll(mb); Invocations.Cancel(mb, null); }
+            if (b is MonoBehaviour mb) Coroutines.StopAll(mb);
             if (b.m_awoken) Call(b, Msg.OnDestroy, null);
-            if (b is MonoBehaviour mb2) { Coroutines.StopAll(mb2); Invocations.Cancel(mb2, null); }
+            if (b is MonoBehaviour mb2) Coroutines.StopAll(mb2);
         }
 
         static void DestroyGameObject(GameObject root)
@@ -404,17 +374,17 @@ namespace UnityEngine
             foreach (GameObject go in s_objects.ToArray())
                 if (!go.m_destroyed && go.m_transform.m_parent is null && !go.m_isAssetRoot && !go.m_dontDestroyOnLoad)
                     DestroyGameObject(go);
-            s_pendingDestroy.RemoveAll(p => Object.IsNull(p.Key));
+            s_pendingDestroy.RemoveAll(Object.IsNull);
         }
 
         // ---- messages ----
         internal static class Msg
         {
             public const int Awake = 0, OnEnable = 1, Start = 2, Update = 3, FixedUpdate = 4, LateUpdate = 5, OnDisable = 6, OnDestroy = 7,
-                OnApplicationQuit = 8, OnApplicationPause = 9, OnApplicationFocus = 10;
+                OnApplicationQuit = 8, OnApplicationPause = 9;
             public static readonly string[] Names = { "Awake", "OnEnable", "Start", "Update", "FixedUpdate", "LateUpdate", "OnDisable", "OnDestroy",
-                "OnApplicationQuit", "OnApplicationPause", "OnApplicationFocus" };
-            public static readonly int[] Params = { 0, 0, 0, 0, 0, 0, 0, 0, 0, 1, 1 };
+                "OnApplicationQuit", "OnApplicationPause" };
+            public static readonly int[] Params = { 0, 0, 0, 0, 0, 0, 0, 0, 0, 1 };
         }
 
         static readonly Dictionary<Type, MethodInfo[]> s_messageCache = new Dictionary<Type, MethodInfo[]>();
@@ -462,31 +432,20 @@ namespace UnityEngine
             catch (Exception e) { ReportException(e); return null; }
         }
 
-        // SendMessage / StartCoroutine(string) / Invoke: a method of that name, any visibility, with 0 or 1 parameter.
-        internal static bool CallMessage(Object target, string name, object arg, bool allowNoParam)
-        {
-            CallByName(target, name, arg, out bool found);
-            return found;
-        }
-
-        internal static object CallByName(Object target, string name, object arg, out bool found)
+        // SendMessage: a method of that name, any visibility, with 0 or 1 parameter.
+        internal static bool CallMessage(Object target, string name, object arg)
         {
             MethodInfo zero = null, one = null;
             foreach (MethodInfo m in MethodsNamed(target.GetType(), name))
             {
                 ParameterInfo[] ps = m.GetParameters();
                 if (ps.Length == 0 && zero == null) zero = m;
-                else if (ps.Length == 1 && one == null)
-                {
-                    Type pt = ps[0].ParameterType;
-                    bool fits = arg == null ? !pt.IsValueType || Nullable.GetUnderlyingType(pt) != null : pt.IsInstanceOfType(arg);
-                    if (fits) one = m;
-                }
+                else if (ps.Length == 1 && one == null && ps[0].ParameterType.IsInstanceOfType(arg)) one = m;
             }
-            MethodInfo best = arg != null ? one ?? zero : zero ?? one;
-            found = best != null;
-            if (best == null) return null;
-            return Invoke(best, target, best == one ? new[] { arg } : null);
+            MethodInfo best = one ?? zero;
+            if (best == null) return false;
+            Invoke(best, target, best == one ? new[] { arg } : null);
+            return true;
         }
 
         internal static void ReportException(Exception e)

@@ -4,25 +4,17 @@
 // persistentDataPath was changed), so a second start with the same data folder continues the saved game.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Text.Json;
 
 namespace UnityEngine
 {
-    public class PlayerPrefsException : Exception
-    {
-        public PlayerPrefsException(string error) : base(error) { }
-    }
-
     public static class PlayerPrefs
     {
         const string FileName = "PlayerPrefs.json";
-        enum Kind { Int, Float, String }
-        struct Entry { public Kind kind; public int i; public float f; public string s; }
 
-        static readonly Dictionary<string, Entry> s_entries = new Dictionary<string, Entry>(StringComparer.Ordinal);
+        static readonly Dictionary<string, string> s_entries = new Dictionary<string, string>(StringComparer.Ordinal);
         static bool s_loaded;
         static string s_loadedFrom;
         static readonly object s_lock = new object();
@@ -43,36 +35,16 @@ namespace UnityEngine
             {
                 using JsonDocument doc = JsonDocument.Parse(File.ReadAllText(path, Encoding.UTF8));
                 foreach (JsonProperty p in doc.RootElement.EnumerateObject())
-                {
-                    JsonElement e = p.Value;
-                    string t = e.GetProperty("t").GetString();
-                    JsonElement v = e.GetProperty("v");
-                    if (t == "i") s_entries[p.Name] = new Entry { kind = Kind.Int, i = v.GetInt32() };
-                    else if (t == "f") s_entries[p.Name] = new Entry { kind = Kind.Float, f = float.Parse(v.GetString(), CultureInfo.InvariantCulture) };
-                    else s_entries[p.Name] = new Entry { kind = Kind.String, s = v.GetString() };
-                }
+                    s_entries[p.Name] = p.Value.GetProperty("v").GetString();
             }
             catch (Exception e) { Debug.LogError("PlayerPrefs: could not read " + path + ": " + e.Message); }
         }
 
-        public static void SetInt(string key, int value) { lock (s_lock) { EnsureLoaded(); s_entries[Key(key)] = new Entry { kind = Kind.Int, i = value }; } }
-        public static void SetFloat(string key, float value) { lock (s_lock) { EnsureLoaded(); s_entries[Key(key)] = new Entry { kind = Kind.Float, f = value }; } }
-        public static void SetString(string key, string value) { lock (s_lock) { EnsureLoaded(); s_entries[Key(key)] = new Entry { kind = Kind.String, s = value ?? "" }; } }
+        public static void SetString(string key, string value) { lock (s_lock) { EnsureLoaded(); s_entries[Key(key)] = value ?? ""; } }
 
-        public static int GetInt(string key) => GetInt(key, 0);
-        public static int GetInt(string key, int defaultValue)
+        public static string GetString(string key)
         {
-            lock (s_lock) { EnsureLoaded(); return s_entries.TryGetValue(Key(key), out Entry e) && e.kind == Kind.Int ? e.i : defaultValue; }
-        }
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-        public static float GetFloat(string key, float defaultValue)
-        {
-            lock (s_lock) { EnsureLoaded(); return s_entries.TryGetValue(Key(key), out Entry e) && e.kind == Kind.Float ? e.f : defaultValue; }
-        }
-        public static string GetString(string key) => GetString(key, "");
-        public static string GetString(string key, string defaultValue)
-        {
-            lock (s_lock) { EnsureLoaded(); return s_entries.TryGetValue(Key(key), out Entry e) && e.kind == Kind.String ? e.s : defaultValue; }
+            lock (s_lock) { EnsureLoaded(); return s_entries.TryGetValue(Key(key), out string s) ? s : ""; }
         }
 
         public static bool HasKey(string key) { lock (s_lock) { EnsureLoaded(); return s_entries.ContainsKey(Key(key)); } }
@@ -91,15 +63,10 @@ namespace UnityEngine
                     using (var w = new Utf8JsonWriter(ms, new JsonWriterOptions { Indented = true }))
                     {
                         w.WriteStartObject();
-                        foreach (KeyValuePair<string, Entry> kv in s_entries)
+                        foreach (KeyValuePair<string, string> kv in s_entries)
                         {
                             w.WriteStartObject(kv.Key);
-                            switch (kv.Value.kind)
-                            {
-                                case Kind.Int: w.WriteString("t", "i"); w.WriteNumber("v", kv.Value.i); break;
-                                case Kind.Float: w.WriteString("t", "f"); w.WriteString("v", kv.Value.f.ToString("R", CultureInfo.InvariantCulture)); break;
-                                default: w.WriteString("t", "s"); w.WriteString("v", kv.Value.s); break;
-                            }
+                            w.WriteString("t", "s"); w.WriteString("v", kv.Value);
                             w.WriteEndObject();
                         }
                         w.WriteEndObject();

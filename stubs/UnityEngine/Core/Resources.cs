@@ -14,9 +14,7 @@ namespace UnityEngine
     {
         readonly byte[] m_bytes;
 
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { m_bytes = Encoding.UTF8.GetBytes(text ?? ""); }
-        internal TextAsset(byte[] bytes) { m_bytes = bytes ?? new byte[0]; }
+        internal TextAsset(byte[] bytes) { m_bytes = bytes; }
 
         public string text
         {
@@ -27,8 +25,6 @@ namespace UnityEngine
                 return Encoding.UTF8.GetString(m_bytes, skip, m_bytes.Length - skip);
             }
         }
-        public byte[] bytes => (byte[])m_bytes.Clone();
-        public long dataSize => m_bytes.Length;
         public override string ToString() => text;
     }
 
@@ -43,24 +39,14 @@ namespace UnityEngine
         static readonly string[] TextExtensions = { ".txt", ".json", ".bytes", ".csv", ".xml", ".html", ".htm", ".yaml", ".fnt" };
         static readonly Dictionary<(string, Type), Object> s_cache = new Dictionary<(string, Type), Object>();
 
-        /// <summary>Stand-in only: the folder searched (defaults to <AppContext.BaseDirectory>/Resources).</summary>
-        public static string Folder { get; set; } = DefaultFolder;
-        static string DefaultFolder => Path.Combine(AppContext.BaseDirectory, "Resources");
+        static string Folder => Path.Combine(AppContext.BaseDirectory, "Resources");
 
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 
-        public static Object Load(string path, Type systemTypeInstance)
+        public static Object Load(string path, Type type)
         {
-            if (path == null) throw new ArgumentNullException(nameof(path));
-            Type type = systemTypeInstance ?? typeof(Object);
-            path = path.Replace('\\', '/').Trim('/');
             // Prefabs registered by the host or a test (looked up each time: they may be registered again).
-            if (Engine.s_prefabs.TryGetValue(path, out GameObject prefab) && prefab)
-            {
-                if (type.IsAssignableFrom(typeof(GameObject))) return prefab;
-                if (typeof(Component).IsAssignableFrom(type)) return prefab.GetComponent(type);
-            }
+            if (type == typeof(GameObject) && Engine.s_prefabs.TryGetValue(path, out GameObject prefab) && prefab) return prefab;
             var key = (path, type);
             if (s_cache.TryGetValue(key, out Object cached) && cached) return cached;
             Object found = Find(path, type);
@@ -68,23 +54,11 @@ namespace UnityEngine
             return found;
         }
 
-        public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
         public static ResourceRequest LoadAsync(string path, Type type)
         {
             var r = new ResourceRequest { m_asset = Load(path, type) };
             r.Complete();
             return r;
-        }
-
-        public static T[] FindObjectsOfTypeAll<T>() where T : Object => Object.FindObjectsOfType<T>(true);
-
-        public static void UnloadAsset(Object assetToUnload) { }
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            var op = new AsyncOperation();
-            op.Complete();
-            return op;
         }
 
         static Object Find(string path, Type type)
@@ -96,10 +70,9 @@ namespace UnityEngine
             foreach (string f in Directory.GetFiles(dir, stem + ".*"))
                 if (Path.GetFileNameWithoutExtension(f) == stem && !f.EndsWith(".meta")) { file = f; break; }
             if (file == null) return null;
-            string ext = Path.GetExtension(file).ToLowerInvariant();
             string name = stem;
 
-            if (type == typeof(TextAsset) || (type == typeof(Object) && Array.IndexOf(TextExtensions, ext) >= 0))
+            if (type == typeof(TextAsset))
             {
                 foreach (string te in TextExtensions)
                 {
@@ -108,25 +81,15 @@ namespace UnityEngine
                 }
                 return null;
             }
-            if (type == typeof(Texture2D) || type == typeof(Texture) || (type == typeof(Object) && IsImage(ext)))
+            if (type == typeof(Texture2D))
                 return Placeholder(file, name);
-            if (type == typeof(Sprite))
-            {
-                Texture2D tex = Placeholder(file, name);
-                Sprite s = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
-                s.name = name;
-                return s;
-            }
-            if (type == typeof(AudioClip) || (type == typeof(Object) && IsAudio(ext)))
+            if (type == typeof(AudioClip))
             {
                 WavInfo(file, out int samples, out int channels, out int frequency);
                 return AudioClip.Create(name, samples, channels, frequency, false);
             }
             return null;
         }
-
-        static bool IsImage(string ext) => ext == ".png" || ext == ".jpg" || ext == ".jpeg" || ext == ".tga" || ext == ".psd" || ext == ".bmp";
-        static bool IsAudio(string ext) => ext == ".wav" || ext == ".mp3" || ext == ".ogg" || ext == ".aif" || ext == ".aiff";
 
         // A blank texture of the placeholder's size when it is a readable PNG, else 4x4.
         static Texture2D Placeholder(string file, string name)
@@ -173,10 +136,6 @@ namespace UnityEngine
             catch (Exception) { samples = 0; }
         }
 
-        internal static void ResetState()
-        {
-            s_cache.Clear();
-            Folder = DefaultFolder;
-        }
+        internal static void ResetState() => s_cache.Clear();
     }
 }

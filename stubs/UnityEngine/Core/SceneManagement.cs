@@ -6,12 +6,9 @@
 // load at the end of the first frame in which allowSceneActivation is true).
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single = 0, Additive = 1 }
-
     public struct Scene
     {
         readonly string m_name;
@@ -19,22 +16,7 @@ namespace UnityEngine.SceneManagement
         internal Scene(string name, int handle) { m_name = name; m_handle = handle; }
 
         public string name => m_name ?? "";
-        public string path => string.IsNullOrEmpty(m_name) ? "" : "Assets/Scenes/" + m_name + ".unity";
-        public int buildIndex => -1;
-        public bool isLoaded => m_handle != 0;
-        public int handle => m_handle;
-        public bool IsValid() => m_handle != 0;
-        public int rootCount => GetRootGameObjects().Length;
-        public GameObject[] GetRootGameObjects()
-        {
-            var list = new List<GameObject>();
-            foreach (GameObject go in Engine.LiveObjects())
-                if (go.transform.parent is null && !go.m_dontDestroyOnLoad) list.Add(go);
-            return list.ToArray();
-        }
 
-        public static bool operator ==(Scene a, Scene b) => a.m_handle == b.m_handle;
-        public static bool operator !=(Scene a, Scene b) => a.m_handle != b.m_handle;
         public override bool Equals(object o) => o is Scene s && s.m_handle == m_handle;
         public override int GetHashCode() => m_handle;
     }
@@ -48,22 +30,11 @@ namespace UnityEngine.SceneManagement
         static int s_handle;
         static int s_nextHandle = 1;
 
-        /// <summary>Stand-in only: raised after a load, once the scene builder ran (scene name).</summary>
-        public static event Action<string> StandInSceneLoaded;
-
         public static Scene GetActiveScene() => new Scene(s_active, s_handle);
-        public static int sceneCount => s_handle != 0 ? 1 : 0;
-        public static int sceneCountInBuildSettings => 0;
 
-        public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
-        {
-            if (mode == LoadSceneMode.Additive) Debug.LogWarning("SceneManager: additive loads are loaded as single scenes by the stand-in.");
-            s_pending.Add(new Pending { name = sceneName });
-        }
+        public static void LoadScene(string sceneName) => s_pending.Add(new Pending { name = sceneName });
 
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+        public static AsyncOperation LoadSceneAsync(string sceneName)
         {
             var op = new AsyncOperation();
             s_pending.Add(new Pending { name = sceneName, op = op });
@@ -102,8 +73,6 @@ namespace UnityEngine.SceneManagement
                 try { builder(s_active); }
                 catch (Exception e) { Engine.ReportException(e); }
             }
-            try { StandInSceneLoaded?.Invoke(s_active); }
-            catch (Exception e) { Engine.ReportException(e); }
         }
 
         internal static void ResetState()

@@ -1,21 +1,20 @@
 // Stand-in for Unity's UI event system (UnityEngine.EventSystems): EventSystem.current and
 // IsPointerOverGameObject. Not the engine; written for this project's scripts. Nothing is
-// ray-cast: the answer is the stand-in-only flag pointerOverUI that a host or test sets (false by
-// default and after Engine.Reset).
+// ray-cast: the pointer is over a UI element only while the host or a test sets pointerOverUI.
 using UnityEngine;
 
 namespace UnityEngine.EventSystems
 {
     public class EventSystem : MonoBehaviour
     {
-        // Stand-in only: whether the pointer (mouse or any touch) is over a UI element.
-        public static bool pointerOverUI;
-
         private static EventSystem s_Current;
 
-        static EventSystem() { Engine.OnReset += () => { pointerOverUI = false; s_Current = null; }; }
+        /// <summary>Stand-in only: set by the host or a test; cleared by Engine.Reset.</summary>
+        public static bool pointerOverUI;
 
-        // The enabled event system of the scene; one is made on first use when there is none.
+        static EventSystem() { Engine.OnReset += () => pointerOverUI = false; }
+
+        // The event system of the scene; one is made on first use when there is none.
         public static EventSystem current
         {
             get
@@ -23,10 +22,7 @@ namespace UnityEngine.EventSystems
                 if (s_Current == null) s_Current = new GameObject("EventSystem").AddComponent<EventSystem>();
                 return s_Current;
             }
-            set => s_Current = value;
         }
-
-        void OnEnable() { s_Current = this; }
 
         public bool IsPointerOverGameObject() => pointerOverUI;
         public bool IsPointerOverGameObject(int pointerId) => pointerOverUI;

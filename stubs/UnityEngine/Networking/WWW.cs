@@ -13,7 +13,6 @@ namespace UnityEngine
         readonly List<KeyValuePair<string, string>> m_fields = new List<KeyValuePair<string, string>>();
 
         public void AddField(string fieldName, string value) => m_fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
         /// <summary>The fields as application/x-www-form-urlencoded bytes.</summary>
         public byte[] data
@@ -29,38 +28,18 @@ namespace UnityEngine
                 return Encoding.UTF8.GetBytes(sb.ToString());
             }
         }
-        public Dictionary<string, string> headers => new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
-        /// <summary>Stand-in only: the fields in the order they were added.</summary>
-        public IList<KeyValuePair<string, string>> fields => m_fields.AsReadOnly();
     }
 
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         readonly WebJob m_job = new WebJob();
         readonly string m_url;
 
-        public WWW(string url) { m_url = url; m_job.Start(url, "GET", null, null, null); }
-        public WWW(string url, WWWForm form)
-        {
-            m_url = url;
-            if (form == null) m_job.Start(url, "GET", null, null, null);
-            else m_job.Start(url, "POST", form.data, "application/x-www-form-urlencoded", null);
-        }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
-        public WWW(string url, byte[] postData, Dictionary<string, string> headers)
-        {
-            m_url = url;
-            var list = headers != null ? new List<KeyValuePair<string, string>>(headers) : null;
-            string type = headers != null && headers.TryGetValue("Content-Type", out string t) ? t : "application/x-www-form-urlencoded";
-            m_job.Start(url, postData != null ? "POST" : "GET", postData, type, list);
-        }
+        public WWW(string url) { m_url = url; m_job.Start(url, "GET", null, null); }
+        public WWW(string url, WWWForm form) { m_url = url; m_job.Start(url, "POST", form.data, "application/x-www-form-urlencoded"); }
 
         public override bool keepWaiting => !isDone;
-        public string url => m_url;
         public bool isDone => m_job.done;
-        public float progress => m_job.downloadProgress;
-        public float uploadProgress => m_job.uploadProgress;
-        public int bytesDownloaded => (int)m_job.receivedBytes;
 
         /// <summary>Null while running and when fine; the reason when the request failed or answered 4xx/5xx.</summary>
         public string error
@@ -88,9 +67,7 @@ namespace UnityEngine
         public void LoadImageIntoTexture(Texture2D tex) { if (tex != null) tex.LoadImage(bytes); }
 
         /// <summary>A blank clip named after the file (no sound is decoded; its length is 0, i.e. unknown).</summary>
-        public AudioClip GetAudioClip() => GetAudioClip(true, false);
-        public AudioClip GetAudioClip(bool threeD) => GetAudioClip(threeD, false);
-        public AudioClip GetAudioClip(bool threeD, bool stream)
+        public AudioClip GetAudioClip()
         {
             if (!isDone) return null;
             string file = m_url;
@@ -98,7 +75,7 @@ namespace UnityEngine
             if (q >= 0) file = file.Substring(0, q);
             file = Uri.UnescapeDataString(file.Substring(file.LastIndexOf('/') + 1));
             int dot = file.LastIndexOf('.');
-            return AudioClip.Create(dot > 0 ? file.Substring(0, dot) : file, 0, 2, 44100, stream);
+            return AudioClip.Create(dot > 0 ? file.Substring(0, dot) : file, 0, 2, 44100, false);
         }
 
         public void Dispose() { }

@@ -2,7 +2,6 @@
 // UnityWebRequest. Not the engine; written for this project's scripts. Real HTTP through HttpClient,
 // file:// URLs read from disk.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -18,12 +17,7 @@ namespace UnityEngine.Networking
     /// </summary>
     public static class WebTransfers
     {
-        public static int PollWaitMilliseconds = 20;
-        static int s_inFlight;
-        /// <summary>Transfers started and not yet finished.</summary>
-        public static int InFlight => Volatile.Read(ref s_inFlight);
-        internal static void Began() => Interlocked.Increment(ref s_inFlight);
-        internal static void Ended() => Interlocked.Decrement(ref s_inFlight);
+        internal const int PollWaitMilliseconds = 20;
 
         static HttpClient s_client;
         internal static HttpClient Client => s_client ??= new HttpClient(new HttpClientHandler { AllowAutoRedirect = true }) { Timeout = TimeSpan.FromSeconds(60) };
@@ -32,30 +26,24 @@ namespace UnityEngine.Networking
     internal sealed class WebJob
     {
         volatile bool m_done;
-        long m_received, m_total = -1, m_sent, m_toSend;
+        long m_received, m_total = -1;
         Task m_task;
 
         public byte[] body;            // the response body (also on HTTP errors)
         public string error;           // null when fine
         public bool networkError, httpError;
-        public long responseCode;
         public string savePath;        // DownloadHandlerFile: body written here on success
 
-        public bool started => m_task != null;
         public bool done { get { if (!m_done && m_task != null) { try { m_task.Wait(WebTransfers.PollWaitMilliseconds); } catch (Exception) { } } return m_done; } }
         public float downloadProgress => m_done ? 1f : m_total > 0 ? Math.Min(1f, (float)Interlocked.Read(ref m_received) / m_total) : 0f;
-        public float uploadProgress => m_done ? 1f : m_toSend > 0 ? (float)Interlocked.Read(ref m_sent) / m_toSend : 0f;
-        public ulong receivedBytes => (ulong)Interlocked.Read(ref m_received);
 
-        public void Start(string url, string method, byte[] upload, string contentType, List<KeyValuePair<string, string>> headers)
+        public void Start(string url, string method, byte[] upload, string contentType)
         {
-            m_toSend = upload != null ? upload.Length : 0;
-            WebTransfers.Began();
             m_task = Task.Run(async () =>
             {
-                try { await Run(url, method, upload, contentType, headers); }
+                try { await Run(url, method, upload, contentType); }
                 catch (Exception e) { networkError = true; error = Describe(e); }
-                finally { m_done = true; WebTransfers.Ended(); }
+                finally { m_done = true; }
             });
         }
 
@@ -66,7 +54,7 @@ namespace UnityEngine.Networking
             return e.Message;
         }
 
-        async Task Run(string url, string method, byte[] upload, string contentType, List<KeyValuePair<string, string>> headers)
+        async Task Run(string url, string method, byte[] upload, string contentType)
         {
             if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri)) { networkError = true; error = "Malformed URL"; return; }
             if (uri.IsFile)
@@ -75,26 +63,17 @@ namespace UnityEngine.Networking
                 if (!File.Exists(path)) { networkError = true; error = "Cannot open file: " + path; return; }
                 body = await File.ReadAllBytesAsync(path);
                 Interlocked.Exchange(ref m_received, body.Length); m_total = body.Length;
-                responseCode = 200;
                 Save();
                 return;
             }
-            using var request = new HttpRequestMessage(new HttpMethod(method ?? "GET"), uri);
+            using var request = new HttpRequestMessage(new HttpMethod(method), uri);
             if (upload != null)
             {
                 request.Content = new ByteArrayContent(upload);
-                if (contentType != null) request.Content.Headers.ContentType = MediaTypeHeaderValue.Parse(contentType);
+                request.Content.Headers.ContentType = MediaTypeHeaderValue.Parse(contentType);
             }
-            if (headers != null)
-                foreach (var h in headers)
-                    if (!request.Headers.TryAddWithoutValidation(h.Key, h.Value) && request.Content != null)
-                    {
-                        request.Content.Headers.Remove(h.Key);
-                        request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
-                    }
             using HttpResponseMessage response = await WebTransfers.Client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead);
-            Interlocked.Exchange(ref m_sent, m_toSend);
-            responseCode = (long)response.StatusCode;
+            long responseCode = (long)response.StatusCode;
             m_total = response.Content.Headers.ContentLength ?? -1;
             var ms = new MemoryStream();
             using (Stream s = await response.Content.ReadAsStreamAsync())

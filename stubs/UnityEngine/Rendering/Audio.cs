@@ -2,22 +2,18 @@
 // project's scripts. No sound is made: a source only keeps its state. A playing source stops by itself
 // once its clip's length has passed (Time.realtimeSinceStartup), unless it loops or the length is 0 (unknown).
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public class AudioClip : Object
     {
-        int m_samples, m_channels = 1, m_frequency = 44100;
+        int m_samples, m_frequency = 44100;
 
         /// <summary>A blank clip (no sample data is kept).</summary>
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, m_samples = Math.Max(0, lengthSamples), m_channels = Math.Max(1, channels), m_frequency = Math.Max(1, frequency) };
+            new AudioClip { name = name, m_samples = Math.Max(0, lengthSamples), m_frequency = Math.Max(1, frequency) };
 
         public float length => (float)m_samples / m_frequency;
-        public int samples => m_samples;
-        public int channels => m_channels;
-        public int frequency => m_frequency;
     }
 
     public class AudioSource : Behaviour
@@ -28,14 +24,6 @@ namespace UnityEngine
 
         public float volume = 1f;
         public float pitch = 1f;
-        public bool loop;
-        public bool mute;
-        public bool playOnAwake = true;
-        public float spatialBlend;
-        /// <summary>Stand-in only: every clip given to PlayOneShot, in order.</summary>
-        public List<AudioClip> oneShots = new List<AudioClip>();
-        /// <summary>Stand-in only: how many times Play() started the clip.</summary>
-        public int playCount;
 
         static float Now => Time.realtimeSinceStartup;
 
@@ -50,29 +38,17 @@ namespace UnityEngine
         {
             get
             {
-                if (m_playing && !loop && m_clip != null && m_clip.length > 0f && m_offset + (Now - m_startedAt) >= m_clip.length)
+                if (m_playing && m_clip != null && m_clip.length > 0f && m_offset + (Now - m_startedAt) >= m_clip.length)
                     m_playing = false;
                 return m_playing;
             }
-        }
-
-        public float time
-        {
-            get
-            {
-                float t = m_playing ? m_offset + (Now - m_startedAt) : m_offset;
-                float len = m_clip != null ? m_clip.length : 0f;
-                if (len > 0f) t = loop ? t % len : Math.Min(t, len);
-                return t;
-            }
-            set { m_offset = Math.Max(0f, value); m_startedAt = Now; }
         }
 
         /// <summary>Starts the clip from the beginning; does nothing without a clip.</summary>
         public void Play()
         {
             if (m_clip == null) return;
-            m_playing = true; m_paused = false; m_offset = 0f; m_startedAt = Now; playCount++;
+            m_playing = true; m_paused = false; m_offset = 0f; m_startedAt = Now;
         }
         public void Stop() { m_playing = false; m_paused = false; m_offset = 0f; }
         public void Pause()
@@ -86,7 +62,5 @@ namespace UnityEngine
             if (!m_paused) return;
             m_paused = false; m_playing = true; m_startedAt = Now;
         }
-        public void PlayOneShot(AudioClip oneShot) => PlayOneShot(oneShot, 1f);
-        public void PlayOneShot(AudioClip oneShot, float volumeScale) { if (oneShot != null) oneShots.Add(oneShot); }
     }
 }

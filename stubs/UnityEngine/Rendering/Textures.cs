@@ -8,13 +8,13 @@ using System.IO.Compression;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, ETC_RGB4 = 34, ETC2_RGB = 45, ETC2_RGBA8 = 47 }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ETC2_RGB = 45 }
 
     public class Texture : Object
     {
         protected int m_width, m_height;
-        public virtual int width { get => m_width; set => m_width = value; }
-        public virtual int height { get => m_height; set => m_height = value; }
+        public int width => m_width;
+        public int height => m_height;
     }
 
     public class Texture2D : Texture
@@ -22,7 +22,6 @@ namespace UnityEngine
         // Rows from the bottom up, as in the engine: pixel (x, y) is m_pixels[y * width + x].
         Color32[] m_pixels;
         TextureFormat m_format;
-        int m_applyCount;
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
@@ -33,25 +32,7 @@ namespace UnityEngine
 
         void Allocate(int w, int h) { m_width = Math.Max(0, w); m_height = Math.Max(0, h); m_pixels = new Color32[m_width * m_height]; }
 
-        public TextureFormat format => m_format;
-        public bool isReadable => true;
-        /// <summary>Stand-in only: how many times Apply was called.</summary>
-        public int applyCount => m_applyCount;
-
-        public Color GetPixel(int x, int y)
-        {
-            if (m_width == 0 || m_height == 0) return Color.clear;
-            x = Math.Clamp(x, 0, m_width - 1); y = Math.Clamp(y, 0, m_height - 1);
-            return m_pixels[y * m_width + x];
-        }
-        public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < m_width && y < m_height) m_pixels[y * m_width + x] = c; }
-        public Color[] GetPixels() { var r = new Color[m_pixels.Length]; for (int i = 0; i < r.Length; i++) r[i] = m_pixels[i]; return r; }
-        public Color32[] GetPixels32() => (Color32[])m_pixels.Clone();
-        public void SetPixels(Color[] colors) { for (int i = 0; i < m_pixels.Length && i < colors.Length; i++) m_pixels[i] = colors[i]; }
-        public void SetPixels32(Color32[] colors) { Array.Copy(colors, m_pixels, Math.Min(colors.Length, m_pixels.Length)); }
-        public void Apply() { m_applyCount++; }
-        public void Apply(bool updateMipmaps) { m_applyCount++; }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { m_applyCount++; }
+        public void Apply() { }
 
         /// <summary>Copies the area of RenderTexture.active (or of the screen, which is black: nothing is drawn) to (destX, destY).</summary>
         public void ReadPixels(Rect source, int destX, int destY)
@@ -66,14 +47,12 @@ namespace UnityEngine
                     m_pixels[dy * m_width + dx] = rt != null ? rt.Pixel(sx + i, sy + j) : new Color32(0, 0, 0, 255);
                 }
         }
-        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) => ReadPixels(source, destX, destY);
 
         public byte[] EncodeToPNG() => Png.Encode(m_pixels, m_width, m_height, HasAlpha(m_format));
-        static bool HasAlpha(TextureFormat f) => f != TextureFormat.RGB24 && f != TextureFormat.RGB565 && f != TextureFormat.DXT1 && f != TextureFormat.ETC_RGB4 && f != TextureFormat.ETC2_RGB;
+        static bool HasAlpha(TextureFormat f) => f != TextureFormat.RGB24 && f != TextureFormat.ETC2_RGB;
 
         /// <summary>Takes the size (and, for PNG, the pixels) of a PNG or JPEG image; false when the bytes are neither.</summary>
-        public bool LoadImage(byte[] data) => LoadImage(data, false);
-        public bool LoadImage(byte[] data, bool markNonReadable)
+        public bool LoadImage(byte[] data)
         {
             if (data == null) return false;
             if (Png.TryDecode(data, out int w, out int h, out Color32[] px))
@@ -86,30 +65,19 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>The engine's image helpers, here as plain statics.</summary>
-    public static class ImageConversion
-    {
-        public static byte[] EncodeToPNG(Texture2D tex) => tex.EncodeToPNG();
-        public static bool LoadImage(Texture2D tex, byte[] data) => tex.LoadImage(data);
-        public static bool LoadImage(Texture2D tex, byte[] data, bool markNonReadable) => tex.LoadImage(data, markNonReadable);
-    }
-
     public class RenderTexture : Texture
     {
         Color32[] m_pixels;
-        public int depth;
 
         public RenderTexture(int width, int height, int depth)
         {
-            m_width = width; m_height = height; this.depth = depth;
+            m_width = width; m_height = height;
             m_pixels = new Color32[Math.Max(0, width) * Math.Max(0, height)];
         }
 
         /// <summary>The target that ReadPixels copies from; null is the screen.</summary>
         public static RenderTexture active { get; set; }
 
-        public bool Create() => true;
-        public bool IsCreated() => true;
         public void Release() { }
 
         internal Color32 Pixel(int x, int y) => x >= 0 && y >= 0 && x < m_width && y < m_height ? m_pixels[y * m_width + x] : new Color32(0, 0, 0, 255);
@@ -119,22 +87,10 @@ namespace UnityEngine
     public class Sprite : Object
     {
         Texture2D m_texture;
-        Rect m_rect;
-        Vector2 m_pivot;
-        float m_pixelsPerUnit = 100f;
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) =>
-            new Sprite { m_texture = texture, m_rect = rect, m_pivot = pivot, m_pixelsPerUnit = pixelsPerUnit };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { m_texture = texture };
 
         public Texture2D texture => m_texture;
-        public Rect rect => m_rect;
-        public Rect textureRect => m_rect;
-        /// <summary>Pivot in pixels from the rect's corner (Create takes it as 0..1).</summary>
-        public Vector2 pivot => new Vector2(m_pivot.x * m_rect.width, m_pivot.y * m_rect.height);
-        public float pixelsPerUnit => m_pixelsPerUnit;
-        public Bounds bounds => new Bounds(new Vector3((0.5f - m_pivot.x) * m_rect.width, (0.5f - m_pivot.y) * m_rect.height, 0f) / m_pixelsPerUnit,
-                                           new Vector3(m_rect.width, m_rect.height, 0f) / m_pixelsPerUnit);
     }
 
     // PNG writing and reading (zlib through System.IO.Compression) and the size of a JPEG.

@@ -18,18 +18,12 @@ namespace UnityEngine.Advertisements
     {
         // Stand-in only: "Initialize <id>", "IsReady <placement>", "Show <placement>".
         public static readonly List<string> Calls = new List<string>();
-        static Advertisement() { Engine.OnReset += () => { Calls.Clear(); isInitialized = false; fill = false; }; }
-
-        public static bool isInitialized { get; private set; }
+        static Advertisement() { Engine.OnReset += () => { Calls.Clear(); fill = false; }; }
 
         /// <summary>Stand-in only: set by a test's own call; every placement is then filled and watched to the end.</summary>
         public static bool fill;
 
-        public static void Initialize(string gameId, bool testMode = false)
-        {
-            Calls.Add("Initialize " + gameId);
-            isInitialized = true;
-        }
+        public static void Initialize(string gameId) => Calls.Add("Initialize " + gameId);
 
         public static bool IsReady(string placementId)
         {
@@ -40,7 +34,7 @@ namespace UnityEngine.Advertisements
         public static void Show(string placementId, ShowOptions showOptions)
         {
             Calls.Add("Show " + placementId);
-            showOptions?.resultCallback?.Invoke(fill ? ShowResult.Finished : ShowResult.Failed);
+            showOptions.resultCallback(fill ? ShowResult.Finished : ShowResult.Failed);
         }
     }
 }

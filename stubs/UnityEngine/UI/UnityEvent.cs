@@ -25,9 +25,6 @@ namespace UnityEngine.Events
         private UnityAction m_Calls;
 
         public void AddListener(UnityAction call) { m_Calls += call; }
-        public void RemoveListener(UnityAction call) { m_Calls -= call; }
-        public void RemoveAllListeners() { m_Calls = null; }
-        public int GetPersistentEventCount() => m_PersistentCalls.Count;
 
         // Stand-in only: a call as the editor would wire it (a public or private method without arguments).
         public void AddPersistentListener(Object target, string methodName)
