@@ -84,8 +84,6 @@ public class CityTests : GameTest
         Engine.Run(0.5f);
     }
 
-    static string Shown() => Object.FindObjectOfType<MessageDialog>()?.messageText.text;
-    static string Msg(string key, params object[] args) => string.Format(Data.getMsg(key).Replace("/n", "\n"), args);
     static float Votes => Common.getVotes("ANKARA") * 100f;
 
     [Fact]
@@ -114,7 +112,7 @@ public class CityTests : GameTest
         OpenCity();
         Tap(city.slots[0].GetChild(0).gameObject);
         Pick("HASTANE");
-        Assert.Equal(Msg("BALANCE_WILL_MINUS", -50), Shown());
+        Assert.Equal(Kit.Msg("BALANCE_WILL_MINUS", -50), Kit.Shown());
         Kit.Answer(false);
         Assert.Equal(10000, Common.cash);
         Assert.Null(Common.getBuildingForCity("ANKARA", "slot0"));
@@ -129,13 +127,13 @@ public class CityTests : GameTest
         Assert.Equal(new[] { "OKUL", "PARK", "POLİS MERKEZİ" }, Items);
         Common.cash = 1000;
         Pick("POLİS MERKEZİ");
-        Assert.Equal(Msg("NOT_ENOUGH_CASH"), Shown());
+        Assert.Equal(Kit.Msg("NOT_ENOUGH_CASH"), Kit.Shown());
         Kit.Answer();
         Assert.NotNull(Selector);
         Common.cash = 5000;
         Selector.onOkClick();
         Engine.Run(0.5f);
-        Assert.Equal(Msg("BALANCE_WILL_MINUS", -90), Shown());
+        Assert.Equal(Kit.Msg("BALANCE_WILL_MINUS", -90), Kit.Shown());
         Kit.Answer(true);
         Engine.Run(1f);
         Assert.Equal(2500, Common.cash);
@@ -164,7 +162,7 @@ public class CityTests : GameTest
         OpenCity(1);
         float before = Votes;
         Tap(city.slots[0].GetChild(0).gameObject);
-        Assert.Equal(Msg("YOU_NEED_TO_BE_RULER_FOR_BUILDING"), Shown());
+        Assert.Equal(Kit.Msg("YOU_NEED_TO_BE_RULER_FOR_BUILDING"), Kit.Shown());
         Kit.Answer(true);
         Assert.Equal("GAZETE HABERİ ÇIKAR", Selector.titleText.text);
         Pick("HASTANE");
@@ -172,7 +170,7 @@ public class CityTests : GameTest
 
         NewsPaperDialog news = Object.FindObjectOfType<NewsPaperDialog>();
         Assert.Equal("ÇSP GENEL BAŞKANI ANKARA HAKKINDA KONUŞTU", news.titleText.text);
-        Assert.Equal(Msg("NEWSPAPER_DETAIL", "ÇSP", "ANKARA", "HASTANE"), news.detailText.text);
+        Assert.Equal(Kit.Msg("NEWSPAPER_DETAIL", "ÇSP", "ANKARA", "HASTANE"), news.detailText.text);
         Assert.Equal(9500, Common.cash);
         Assert.InRange(Votes - before, 0.89f, 0.91f);
         Assert.Null(Common.getBuildingForCity("ANKARA", "slot0"));
@@ -184,7 +182,7 @@ public class CityTests : GameTest
             Kit.Answer(true);
             Pick("OKUL");
         }
-        Assert.Equal(Msg("MAX_BUILDING_NEWS_MESSAGE", 2), Shown());
+        Assert.Equal(Kit.Msg("MAX_BUILDING_NEWS_MESSAGE", 2), Kit.Shown());
         Assert.Equal(9100, Common.cash);
         Kit.Answer();
         Selector.onCancelClick();
@@ -234,7 +232,7 @@ public class CityTests : GameTest
         city.onHQClicked();
         Engine.Run(0.5f);
         Pick("KAPI KAPI ZİYARET");
-        Assert.Equal(Msg("YOU_NEED_TO_BE_HERE_FOR_THIS_ACTION"), Shown());
+        Assert.Equal(Kit.Msg("YOU_NEED_TO_BE_HERE_FOR_THIS_ACTION"), Kit.Shown());
         Kit.Answer();
         Pick("AŞURE GÜNÜ");
         Engine.Run(0.5f);
@@ -250,14 +248,14 @@ public class CityTests : GameTest
         Engine.Run(0.5f);
         Common.cash = 0;
         Pick("AŞURE GÜNÜ");
-        Assert.Equal(Msg("MAX_BUILDING_EVENT_MESSAGE", 2), Shown());
+        Assert.Equal(Kit.Msg("MAX_BUILDING_EVENT_MESSAGE", 2), Kit.Shown());
         Kit.Answer();
 
         Common.daysLeft--;
         Assert.Equal(0, City.eventCountPerDay);
         Selector.onOkClick();
         Engine.Run(0.5f);
-        Assert.Equal(Msg("NOT_ENOUGH_CASH"), Shown());
+        Assert.Equal(Kit.Msg("NOT_ENOUGH_CASH"), Kit.Shown());
         Assert.Equal(0, Common.cash);
         Assert.Empty(Engine.Exceptions);
     }

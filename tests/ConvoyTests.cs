@@ -20,8 +20,6 @@ public class ConvoyTests : GameTest
         Kit.Open("Convoy", () => convoy = Kit.Make<Convoy>(c => { c.selectedBus = null; c.menuBusPrefab = bus3d; }));
     }
 
-    static string Shown() => Object.FindObjectOfType<MessageDialog>()?.messageText.text;
-    static string Msg(string key) => Data.getMsg(key).Replace("/n", "\n");
     string BusSkin => convoy.selectedBus.GetComponent<MeshRenderer>().material.mainTexture.name;
 
     [Fact]
@@ -30,7 +28,7 @@ public class ConvoyTests : GameTest
         OpenConvoy();
         convoy.onBuyGuardClick();
         Engine.Run(0.5f);
-        Assert.Equal(Msg("BUY_GUARD_MESSAGE"), Shown());
+        Assert.Equal(Kit.Msg("BUY_GUARD_MESSAGE"), Kit.Shown());
         Kit.Answer();
         Assert.Equal(9200, Common.cash);
         Assert.Equal(1, Common.guards);
@@ -62,11 +60,11 @@ public class ConvoyTests : GameTest
         Common.cash = 0;
         convoy.onBuyGuardClick();
         Engine.Run(0.5f);
-        Assert.Equal(Msg("MAX_GUARD_MESSAGE"), Shown());
+        Assert.Equal(Kit.Msg("MAX_GUARD_MESSAGE"), Kit.Shown());
         Kit.Answer();
         convoy.onBuyPoliceEscortClick();
         Engine.Run(0.5f);
-        Assert.Equal(Msg("MAX_POLICE_ESCORT_MESSAGE"), Shown());
+        Assert.Equal(Kit.Msg("MAX_POLICE_ESCORT_MESSAGE"), Kit.Shown());
         Kit.Answer();
 
         Common.guards = 3;
@@ -74,11 +72,11 @@ public class ConvoyTests : GameTest
         Common.cash = 599;
         convoy.onBuyGuardClick();
         Engine.Run(0.5f);
-        Assert.Equal(Msg("NOT_ENOUGH_CASH"), Shown());
+        Assert.Equal(Kit.Msg("NOT_ENOUGH_CASH"), Kit.Shown());
         Kit.Answer();
         convoy.onBuyPoliceEscortClick();
         Engine.Run(0.5f);
-        Assert.Equal(Msg("NOT_ENOUGH_CASH"), Shown());
+        Assert.Equal(Kit.Msg("NOT_ENOUGH_CASH"), Kit.Shown());
         Kit.Answer();
         Assert.Equal(3, Common.guards);
         Assert.Equal(2, Common.policeEscort);
@@ -101,7 +99,7 @@ public class ConvoyTests : GameTest
 
         convoy.onBuyskinClick();
         Engine.Run(0.5f);
-        Assert.Equal(Msg("BUY_SKIN_MESSAGE"), Shown());
+        Assert.Equal(Kit.Msg("BUY_SKIN_MESSAGE"), Kit.Shown());
         Kit.Answer();
         Assert.Equal(8000, Common.cash);
         Assert.True(Common.checkItem("skin1"));
@@ -124,7 +122,7 @@ public class ConvoyTests : GameTest
         convoy.onRightClick();
         convoy.onBuyskinClick();
         Engine.Run(0.5f);
-        Assert.Equal(Msg("NOT_ENOUGH_CASH"), Shown());
+        Assert.Equal(Kit.Msg("NOT_ENOUGH_CASH"), Kit.Shown());
         Kit.Answer();
         convoy.onBackClick();
         Assert.True(Kit.RunTo("HQ"));
@@ -154,7 +152,7 @@ public class ConvoyTests : GameTest
 
         Rows[1].buy();
         Engine.Run(0.5f);
-        Assert.Equal(Msg("BUY_SONG_MESSAGE"), Shown());
+        Assert.Equal(Kit.Msg("BUY_SONG_MESSAGE"), Kit.Shown());
         Kit.Answer();
         Assert.Equal(8500, Common.cash);
         Assert.Equal(1, Common.selectedSong);
@@ -190,7 +188,7 @@ public class ConvoyTests : GameTest
         Application.internetReachability = NetworkReachability.NotReachable;
         Rows[1].playTestSong();
         Engine.Run(0.5f);
-        Assert.Equal(Msg("NO_INTERNET_FOR_SONGS"), Shown());
+        Assert.Equal(Kit.Msg("NO_INTERNET_FOR_SONGS"), Kit.Shown());
         Kit.Answer();
         Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "kyp_marsi.mp3")));
 

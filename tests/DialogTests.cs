@@ -7,7 +7,6 @@ using Xunit;
 
 public class DialogTests : GameTest
 {
-    static string Msg(string key) => Data.getMsg(key).Replace("/n", "\n");
     static MessageDialog Message => Kit.Open<MessageDialog>();
 
     static void Press(Action<EventsDialog> button)
@@ -74,7 +73,7 @@ public class DialogTests : GameTest
         hq.onTVShowClick();
         Engine.Run(0.5f);
         Assert.Null(Kit.Open<EventsDialog>());
-        Assert.Equal(Msg("NOT_ENOUGH_CASH"), Message.messageText.text);
+        Assert.Equal(Kit.Msg("NOT_ENOUGH_CASH"), Message.messageText.text);
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -107,7 +106,7 @@ public class DialogTests : GameTest
         hq.onCouncilClick();
         Engine.Run(0.5f);
         Assert.Null(Kit.Open<EventsDialog>());
-        Assert.Equal(string.Format(Msg("WAIT_FOR_COUNCIL"), 5), Message.messageText.text);
+        Assert.Equal(string.Format(Kit.Msg("WAIT_FOR_COUNCIL"), 5), Message.messageText.text);
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -118,11 +117,11 @@ public class DialogTests : GameTest
         HQ hq = Screens.BuildHQ();
         hq.onCouncilClick();
         Engine.Run(0.5f);
-        Assert.Equal(Msg("YOU_NEED_TO_BE_RULER_FOR_COUNCIL"), Message.messageText.text);
+        Assert.Equal(Kit.Msg("YOU_NEED_TO_BE_RULER_FOR_COUNCIL"), Message.messageText.text);
         Kit.Answer();
         hq.onBalanceClick();
         Engine.Run(0.5f);
-        Assert.Equal(Msg("YOU_NEED_TO_BE_RULER_FOR_BALANCE"), Message.messageText.text);
+        Assert.Equal(Kit.Msg("YOU_NEED_TO_BE_RULER_FOR_BALANCE"), Message.messageText.text);
         Assert.Null(Kit.Open<EventsDialog>());
         Assert.Null(Kit.Open<BalanceDialog>());
         Assert.Equal(10000, Common.cash);
@@ -435,7 +434,7 @@ public class DialogTests : GameTest
         Assert.Null(Kit.Open<LeaderboardDialog>());
         Assert.Null(Kit.Open<ActivityIndicator>());
         Assert.Equal("HATA", Message.titleText.text);
-        Assert.Equal(Msg("CHECK_CONNECTIVITY"), Message.messageText.text);
+        Assert.Equal(Kit.Msg("CHECK_CONNECTIVITY"), Message.messageText.text);
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -459,13 +458,13 @@ public class DialogTests : GameTest
         Assert.Equal(11, Common.selectedBus);
         menu.onSelectBusClick();
         Engine.Run(0.5f);
-        Assert.Equal(Msg("PARTY_NAME_EMPTY"), Message.messageText.text);
+        Assert.Equal(Kit.Msg("PARTY_NAME_EMPTY"), Message.messageText.text);
         Kit.Answer();
 
         NameParty(" kyp", "Kırmızı Yol Partisi");
         menu.onSelectBusClick();
         Engine.Run(0.5f);
-        Assert.Equal(Msg("PARTY_NAME_ALREADY_EXIST"), Message.messageText.text);
+        Assert.Equal(Kit.Msg("PARTY_NAME_ALREADY_EXIST"), Message.messageText.text);
         Kit.Answer();
         Engine.Run(4f);
         Assert.Null(Kit.Open<LeaderSelect>());

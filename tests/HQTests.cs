@@ -5,8 +5,6 @@ using Xunit;
 
 public class HQTests : GameTest
 {
-    static string Shown() => Object.FindObjectOfType<MessageDialog>()?.messageText.text;
-    static string Msg(string key) => Data.getMsg(key).Replace("/n", "\n");
     static void NoRandomEvents() => Data.json["defaults"]["events"].SetField("ratio", 0);
 
     static int Sent(string path)
@@ -22,7 +20,7 @@ public class HQTests : GameTest
         HQ hq = Screens.BuildHQ();
         hq.onEndTurnClick();
         Engine.Run(0.5f);
-        Assert.Equal(Msg("ARE_YOU_SURE_TO_END_DAY"), Shown());
+        Assert.Equal(Kit.Msg("ARE_YOU_SURE_TO_END_DAY"), Kit.Shown());
         Kit.Answer(false);
         Assert.Equal(30, Common.daysLeft);
         Assert.Equal(10000, Common.cash);
@@ -55,7 +53,7 @@ public class HQTests : GameTest
         Engine.Run(0.5f);
         Kit.Answer(true);
         EventsDialog board = Object.FindObjectOfType<EventsDialog>();
-        Assert.Equal(Msg("START_BOARD_EVENT"), board.messageText.text);
+        Assert.Equal(Kit.Msg("START_BOARD_EVENT"), board.messageText.text);
         Assert.False(board.cancelButton.activeSelf);
         board.onSettleClick();
         Engine.Run(0.5f);
@@ -66,7 +64,7 @@ public class HQTests : GameTest
         Kit.Answer(true);
         Assert.Equal(0, Common.daysLeft);
         MessageDialog votes = Object.FindObjectOfType<MessageDialog>();
-        Assert.Equal(Msg("LET_THE_VOTES_BEGIN"), votes.messageText.text);
+        Assert.Equal(Kit.Msg("LET_THE_VOTES_BEGIN"), votes.messageText.text);
         Assert.Equal("SEÇİM GÜNÜ", votes.titleText.text);
         Assert.False(votes.cancelButton.activeSelf);
         Kit.Answer(true);

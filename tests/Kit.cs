@@ -176,6 +176,16 @@ public static class Kit
     /// <summary>The dialog of type T open under the Canvas, or null.</summary>
     public static T Open<T>() where T : Component => Object.FindObjectOfType<T>();
 
+    /// <summary>The text of the open MessageDialog, or null.</summary>
+    public static string Shown() => Object.FindObjectOfType<MessageDialog>()?.messageText.text;
+
+    /// <summary>A message as the MessageDialog shows it ("/n" as a newline), formatted with args if given.</summary>
+    public static string Msg(string key, params object[] args)
+    {
+        string text = Data.getMsg(key).Replace("/n", "\n");
+        return args.Length == 0 ? text : string.Format(text, args);
+    }
+
     /// <summary>Presses OK (or cancel) on the open MessageDialog and lets it close.</summary>
     public static void Answer(bool ok = true)
     {

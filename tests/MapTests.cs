@@ -5,8 +5,6 @@ using Xunit;
 
 public class MapTests : GameTest
 {
-    static string Shown() => Object.FindObjectOfType<MessageDialog>()?.messageText.text;
-    static string Msg(string key) => Data.getMsg(key).Replace("/n", "\n");
 
     static List<GameServer.Received> Sent(string path)
     {
@@ -35,50 +33,11 @@ public class MapTests : GameTest
         return r;
     }
 
-    static Transform Cities()
-    {
-        var root = new GameObject("Cities").transform;
-        foreach (string key in Screens.Cities)
-        {
-            var city = new GameObject(key);
-            city.AddComponent<MeshRenderer>();
-            city.transform.SetParent(root, false);
-        }
-        return root;
-    }
-
-    static RectTransform PassedDayPrefab()
-    {
-        RectTransform day = Engine.Asset("PassedDay").AddComponent<RectTransform>();
-        SplashScene.Child(day, "Day").gameObject.AddComponent<Text>();
-        return day;
-    }
-
-    static void MainCamera()
-    {
-        var cam = new GameObject("Main Camera");
-        cam.tag = "MainCamera";
-        cam.AddComponent<Camera>();
-    }
-
     // ---- MapFree (modes 2 and 3) ----
 
     static void FreeGame(int mode) => Screens.NewGame(mode, 0, 0, "Ayşe", "İZMİR");
 
-    static MapFree OpenMapFree()
-    {
-        Kit.Open("MapFree", () =>
-        {
-            MainCamera();
-            Kit.Make<MapFree>(m =>
-            {
-                m.mapRoot = Cities();
-                m.partyStats = Rows(m.transform);
-                m.passedDayPrefab = PassedDayPrefab();
-            });
-        });
-        return MapFree.instance;
-    }
+    static MapFree OpenMapFree() => Screens.BuildMapFree();
 
     static GameObject City(MapFree m, string name) => m.mapRoot.Find(name).gameObject;
 
@@ -141,7 +100,7 @@ public class MapTests : GameTest
         MapFree.instance.selectCityByGameObject(City(MapFree.instance, "BURSA"));
         MapFree.instance.onRoadTripClick();
         Engine.Run(0.5f);
-        Assert.Equal(Msg("NOT_ENOUGH_CASH"), Shown());
+        Assert.Equal(Kit.Msg("NOT_ENOUGH_CASH"), Kit.Shown());
         Assert.Null(Object.FindObjectOfType<EventsDialog>());
         Assert.Empty(Engine.Exceptions);
     }
@@ -177,7 +136,7 @@ public class MapTests : GameTest
         MapFree m = OpenMapFree();
         m.onEndTurnClick();
         Engine.Run(0.5f);
-        Assert.Equal(Msg("ARE_YOU_SURE_TO_END_DAY"), Shown());
+        Assert.Equal(Kit.Msg("ARE_YOU_SURE_TO_END_DAY"), Kit.Shown());
         Kit.Answer(false);
         Assert.Equal(30, Common.daysLeft);
 
@@ -212,7 +171,7 @@ public class MapTests : GameTest
         Engine.Run(0.5f);
         Kit.Answer(true);
         Assert.True(Map.isResultScreen);
-        Assert.Equal(Msg("LET_THE_VOTES_BEGIN"), Shown());
+        Assert.Equal(Kit.Msg("LET_THE_VOTES_BEGIN"), Kit.Shown());
         Assert.True(Common.hasVotesForCity("SİNOP"));
         Kit.Answer(true);
         Assert.Equal(2023, Common.votesYear);
@@ -229,7 +188,7 @@ public class MapTests : GameTest
 
         m.onBackClick();
         Engine.Run(0.5f);
-        Assert.Equal("2028 " + Msg("RESTART_GAME"), Shown());
+        Assert.Equal("2028 " + Kit.Msg("RESTART_GAME"), Kit.Shown());
         Kit.Answer(true);
         Assert.True(Engine.RunUntil(() => Kit.Server.Scores.Count == 1, 5));
         Engine.Run(0.5f);
@@ -291,7 +250,7 @@ public class MapTests : GameTest
 
         map.onSurveyClick();
         Engine.Run(0.5f);
-        Assert.Equal(Msg("CITY_SURVEY_MESSAGE"), Shown());
+        Assert.Equal(Kit.Msg("CITY_SURVEY_MESSAGE"), Kit.Shown());
         Kit.Answer(false);
         Assert.Equal(10000, Common.cash);
         map.onSurveyClick();
@@ -304,7 +263,7 @@ public class MapTests : GameTest
         Assert.Equal("TÜRKİYE GENELİ 2018 SEÇİM SONUÇLARI", map.surveyText.text);
         map.onNationalSurveyClick();
         Engine.Run(0.5f);
-        Assert.Equal(Msg("NATIONAL_SURVEY_MESSAGE"), Shown());
+        Assert.Equal(Kit.Msg("NATIONAL_SURVEY_MESSAGE"), Kit.Shown());
         Kit.Answer(true);
         Assert.Equal(8700, Common.cash);
         Assert.Equal("TÜRKİYE GENELİ BUGÜNKÜ ANKET", map.surveyText.text);
@@ -316,11 +275,11 @@ public class MapTests : GameTest
         map.selectCityByGameObject(GameObject.Find("BURSA"));
         map.onSurveyClick();
         Engine.Run(0.5f);
-        Assert.Equal(Msg("NOT_ENOUGH_CASH"), Shown());
+        Assert.Equal(Kit.Msg("NOT_ENOUGH_CASH"), Kit.Shown());
         Kit.Answer(true);
         map.onNationalSurveyClick();
         Engine.Run(0.5f);
-        Assert.Equal(Msg("NOT_ENOUGH_CASH"), Shown());
+        Assert.Equal(Kit.Msg("NOT_ENOUGH_CASH"), Kit.Shown());
         Kit.Answer(true);
         Assert.Equal(200, Common.cash);
         Assert.Empty(Engine.Exceptions);
@@ -358,7 +317,7 @@ public class MapTests : GameTest
 
         map.onBackClick();
         Engine.Run(0.5f);
-        Assert.Equal("2028 " + Msg("RESTART_GAME"), Shown());
+        Assert.Equal("2028 " + Kit.Msg("RESTART_GAME"), Kit.Shown());
         Kit.Answer(false);
         Assert.True(Map.isResultScreen);
         map.onBackClick();
@@ -384,7 +343,7 @@ public class MapTests : GameTest
         Screens.NewGame();
         Common.daysLeft = 0;
         Map map = Screens.BuildMap();
-        Assert.Equal(Msg("LET_THE_VOTES_BEGIN"), Shown());
+        Assert.Equal(Kit.Msg("LET_THE_VOTES_BEGIN"), Kit.Shown());
         Assert.Null(Object.FindObjectOfType<Result2023Dialog>());
         Kit.Answer(true);
         Assert.NotNull(Object.FindObjectOfType<Result2023Dialog>());
@@ -393,9 +352,9 @@ public class MapTests : GameTest
         map.onBackClick();
         Engine.Run(0.5f);
         Kit.Answer(true);
-        Assert.Equal(Msg("CANT_SEND_SCORE_TO_SERVER"), Shown());
+        Assert.Equal(Kit.Msg("CANT_SEND_SCORE_TO_SERVER"), Kit.Shown());
         Kit.Answer(true);
-        Assert.Equal(Msg("CANT_SEND_SCORE_TO_SERVER"), Shown());
+        Assert.Equal(Kit.Msg("CANT_SEND_SCORE_TO_SERVER"), Kit.Shown());
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Kit.Answer(true);
         Assert.True(Kit.RunTo("HQ"));

@@ -11,8 +11,6 @@ public class MenuTests : GameTest
         return Object.FindObjectOfType<SelectMode>();
     }
 
-    static string Shown() => Object.FindObjectOfType<MessageDialog>()?.messageText.text;
-    static string Msg(string key) => Data.getMsg(key).Replace("/n", "\n");
 
     [Fact]
     public void SelectMode_BrowseAndChooseGoesToSelectBus()
@@ -151,7 +149,7 @@ public class MenuTests : GameTest
 
         menu.onResetPartyDataClick();
         Engine.Run(0.5f);
-        Assert.Equal(Msg("RESET_SELECTED_PARTY_DATA"), Shown());
+        Assert.Equal(Kit.Msg("RESET_SELECTED_PARTY_DATA"), Kit.Shown());
         Kit.Answer(false);
         Assert.Equal(77, Common.cash);
         Assert.Equal(1, Common.selectedLeader);

@@ -13,7 +13,7 @@ public class MiniGameTests : GameTest
 
     static MitingManager BuildMiting()
     {
-        Play.MainCamera();
+        Screens.MainCamera();
         return Kit.Make<MitingManager>(m =>
         {
             m.promterItemPrefab = Kit.Prefab<PromterItem>(p => p.rect = p.gameObject.AddComponent<RectTransform>());
@@ -24,7 +24,7 @@ public class MiniGameTests : GameTest
 
     static TV BuildTV()
     {
-        Camera cam = Play.MainCamera();
+        Camera cam = Screens.MainCamera();
         return Kit.Make<TV>(t =>
         {
             t.mainCamera = cam;
@@ -44,13 +44,13 @@ public class MiniGameTests : GameTest
 
     static Board BuildBoard()
     {
-        Play.MainCamera();
+        Screens.MainCamera();
         return Kit.Make<Board>(b => b.muhalifPrefab = Kit.Prefab<Muhalif>(m => m.gameObject.AddComponent<BoxCollider>()));
     }
 
     static Council BuildCouncil()
     {
-        Camera cam = Play.MainCamera();
+        Camera cam = Screens.MainCamera();
         return Kit.Make<Council>(c =>
         {
             c.mainCamera = cam;

@@ -8,8 +8,6 @@ using Xunit;
 
 public class MiscScreenTests : GameTest
 {
-    static string Shown() => Object.FindObjectOfType<MessageDialog>()?.messageText.text;
-    static string Msg(string key) => Data.getMsg(key).Replace("/n", "\n");
 
     static void Press(string message)
     {
@@ -105,7 +103,7 @@ public class MiscScreenTests : GameTest
         Assert.True(d.homeButton.activeSelf);
         d.onHomeClick();
         Engine.Run(0.5f);
-        Press(Msg("EXIT_TVSHOW_MESSAGE"));
+        Press(Kit.Msg("EXIT_TVSHOW_MESSAGE"));
         Assert.True(Kit.RunTo("SelectMode"));
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal(votes, Common.getVotes("İSTANBUL"));
@@ -117,7 +115,7 @@ public class MiscScreenTests : GameTest
         Engine.Run(0.5f);
         Object.FindObjectOfType<SettingsDialog>().onHomeClick();
         Engine.Run(0.5f);
-        Press(Msg("EXIT_TVSHOW_MESSAGE"));
+        Press(Kit.Msg("EXIT_TVSHOW_MESSAGE"));
         Assert.True(Kit.RunTo("HQ"));
         float vote = Data.json["defaults"]["TVShow"]["vote"].f;
         Assert.Equal(votes * 100 - vote, Common.getVotes("İSTANBUL") * 100, 2);
@@ -177,21 +175,21 @@ public class MiscScreenTests : GameTest
         Screens.SelectModeScene();
         Kit.Open("SelectMode");
         Engine.Run(2.5f);
-        Assert.Null(Shown());
+        Assert.Null(Kit.Shown());
         Application.internetReachability = NetworkReachability.NotReachable;
         Engine.Run(2.5f);
-        Assert.Equal(Msg("CHECK_CONNECTIVITY"), Shown());
+        Assert.Equal(Kit.Msg("CHECK_CONNECTIVITY"), Kit.Shown());
         Kit.Answer();
-        Assert.Equal(Msg("CHECK_CONNECTIVITY"), Shown());
+        Assert.Equal(Kit.Msg("CHECK_CONNECTIVITY"), Kit.Shown());
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Kit.Answer();
         Engine.Run(5f);
-        Assert.Null(Shown());
+        Assert.Null(Kit.Shown());
 
         Application.internetReachability = NetworkReachability.NotReachable;
         AdManager.removeAdsPurchased = true;
         Engine.Run(5f);
-        Assert.Null(Shown());
+        Assert.Null(Kit.Shown());
         Assert.Empty(Engine.Exceptions);
     }
 

@@ -31,8 +31,6 @@ public static class Play
         Common.selectedLevel = 0;
     }
 
-    public static Camera MainCamera() => Kit.Make<Camera>(c => c.gameObject.tag = "MainCamera", "Main Camera");
-
     /// <summary>The player's share in a city, in percent.</summary>
     public static float Votes(string city) => Common.getVotes(city) * 100f;
 
@@ -51,7 +49,7 @@ public class RaceTests : GameTest
     /// <summary>The Game scene: camera, HUD controls, the player's bus and the GameManager with its prefabs.</summary>
     static GameManager BuildGame()
     {
-        Camera cam = Play.MainCamera();
+        Camera cam = Screens.MainCamera();
         TouchController touch = Kit.Make<TouchController>();
         Police police = Vehicle<Police>();
         foreach (CameraFacingBillboard siren in police.sirens) siren.gameObject.AddComponent<SpriteRenderer>();

@@ -22,9 +22,7 @@ public class StoreTests : GameTest
 
     static void Spinner(Transform indicator) => indicator.SetParent(SplashScene.Child(indicator.parent, "Loading"), false);
 
-    static string Shown() => Object.FindObjectOfType<MessageDialog>()?.messageText.text;
-    static string Msg(string key) => Data.getMsg(key).Replace("/n", "\n");
-    static bool Asked() => Engine.RunUntil(() => Shown() != null, 10);
+    static bool Asked() => Engine.RunUntil(() => Kit.Shown() != null, 10);
 
     [Fact]
     public void ACashPackIsPaidOnlyWhenTheStoreAndTheServerAgree()
@@ -36,7 +34,7 @@ public class StoreTests : GameTest
         store.onSelectStoreItem(2);
         Assert.True(store.activity.activeSelf);
         Assert.True(Asked());
-        Assert.Equal(Msg("PURCHASE_FAILED"), Shown());
+        Assert.Equal(Kit.Msg("PURCHASE_FAILED"), Kit.Shown());
         Assert.Equal(10000, Common.cash);
         Assert.False(store.activity.activeSelf);
         Kit.Answer();
@@ -45,7 +43,7 @@ public class StoreTests : GameTest
         Kit.Server.validatePurchase = true;
         store.onSelectStoreItem(2);
         Assert.True(Asked());
-        Assert.Equal(Msg("PURCHASE_COMPLETE"), Shown());
+        Assert.Equal(Kit.Msg("PURCHASE_COMPLETE"), Kit.Shown());
         Assert.Equal(25000, Common.cash);
         string sent;
         lock (Kit.Server.Requests) sent = Kit.Server.Requests.Last(r => r.path == "validatePurchase.php").json;
@@ -66,13 +64,13 @@ public class StoreTests : GameTest
         StoreDialog store = Object.FindObjectOfType<StoreDialog>();
         store.onSelectStoreItem(1);
         Assert.True(Asked());
-        Assert.Equal(Msg("PURCHASE_FAILED"), Shown());
+        Assert.Equal(Kit.Msg("PURCHASE_FAILED"), Kit.Shown());
         Kit.Answer();
 
         Application.internetReachability = NetworkReachability.NotReachable;
         Kit.Server.validatePurchase = true;
         store.onSelectStoreItem(1);
-        Assert.Equal(Msg("PURCHASE_CHECK_SERVER_FAILED"), Shown());
+        Assert.Equal(Kit.Msg("PURCHASE_CHECK_SERVER_FAILED"), Kit.Shown());
         Kit.Answer();
         Assert.Equal(10000, Common.cash);
         Assert.Single(StandInStore.Calls, c => c.StartsWith("InitiatePurchase"));
@@ -95,7 +93,7 @@ public class StoreTests : GameTest
         Assert.False(dialog.indicator.parent.gameObject.activeSelf);
         dialog.onBuyClick();
         Assert.True(Asked());
-        Assert.Equal(Msg("PURCHASE_FAILED"), Shown());
+        Assert.Equal(Kit.Msg("PURCHASE_FAILED"), Kit.Shown());
         Assert.False(AdManager.removeAdsPurchased);
         Kit.Answer();
         Assert.NotNull(Object.FindObjectOfType<RemoveAdsDialog>());
@@ -104,7 +102,7 @@ public class StoreTests : GameTest
         Kit.Server.validatePurchase = true;
         dialog.onBuyClick();
         Assert.True(Asked());
-        Assert.Equal(Msg("REMOVE_ADS_SUCCEED"), Shown());
+        Assert.Equal(Kit.Msg("REMOVE_ADS_SUCCEED"), Kit.Shown());
         Engine.Run(0.5f);
         Assert.True(AdManager.removeAdsPurchased);
         Assert.True(closed);
@@ -125,7 +123,7 @@ public class StoreTests : GameTest
         StandInStore.pay = true;
         Object.FindObjectOfType<RemoveAdsDialog>().onRestoreClick();
         Engine.Run(0.5f);
-        Assert.Equal(Msg("PURCHASE_FAILED"), Shown());
+        Assert.Equal(Kit.Msg("PURCHASE_FAILED"), Kit.Shown());
         Assert.False(AdManager.removeAdsPurchased);
         Assert.Contains(FirebaseEvents(), e => e == "IAP/restoreFailed/remove_ads");
         Assert.Empty(Engine.Exceptions);
@@ -162,7 +160,7 @@ public class StoreTests : GameTest
         TakeOffer(offer);
         Assert.Equal("https://example.org/a_app", Application.openedURLs.Last());
         Assert.True(Asked());
-        Assert.Equal(Msg("OFFER_SUCCEED"), Shown());
+        Assert.Equal(Kit.Msg("OFFER_SUCCEED"), Kit.Shown());
         Assert.Equal(10750, Common.cash);
         Assert.True(SecuredPlayerPrefs.HasKey("a_app"));
         Assert.Equal(1, offer.state);
@@ -175,14 +173,14 @@ public class StoreTests : GameTest
     {
         OfferItem[] offers = ShowOffers(Offer("a_free", "100", "", false), Offer("b_bad", "200", Kit.Server.Url + "validateOffer.php?tag=b", false));
         TakeOffer(offers[0]);
-        Assert.Equal(Msg("OFFER_SUCCEED"), Shown());
+        Assert.Equal(Kit.Msg("OFFER_SUCCEED"), Kit.Shown());
         Assert.Equal(10100, Common.cash);
         Kit.Answer();
         TakeOffer(offers[0]);
-        Assert.Null(Shown());
+        Assert.Null(Kit.Shown());
         TakeOffer(offers[1]);
         Assert.True(Asked());
-        Assert.Equal(Msg("OFFER_FAIL"), Shown());
+        Assert.Equal(Kit.Msg("OFFER_FAIL"), Kit.Shown());
         Assert.Equal(10100, Common.cash);
         Assert.Equal(0, offers[1].state);
         Kit.Answer();
@@ -197,7 +195,7 @@ public class StoreTests : GameTest
         Application.internetReachability = NetworkReachability.NotReachable;
         OffersDialog.show(null);
         Engine.Run(0.5f);
-        Assert.Equal(Msg("CHECK_CONNECTIVITY"), Shown());
+        Assert.Equal(Kit.Msg("CHECK_CONNECTIVITY"), Kit.Shown());
         Kit.Answer();
         Engine.Run(0.5f);
         Assert.Null(Object.FindObjectOfType<OffersDialog>());
