@@ -256,6 +256,7 @@ public class BuildingSelector : MonoBehaviour
 					}
 					else
 					{
+						ScoreUtils.addData("buildings", selectedItem.json["cost"].i);
 						Common.cash -= selectedItem.json["cost"].i;
 					}
 				}

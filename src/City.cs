@@ -324,7 +324,7 @@ public class City : MonoBehaviour
 
 	public void onBackClick()
 	{
-		if(Common.selectedGameMode == 0)
+		if(Common.selectedGameMode == 0 || Common.selectedGameMode == 1)
 		{
 			SceneTransition.load("Map",0, false);
 		}

@@ -20,13 +20,6 @@ public class EventsDialog : MonoBehaviour
     public Text messageText;
     public GameObject cancelButton;
 
-    /// <summary>
-    /// Success of a settled event. 50 is the middle of the 0-100 scale: callers give
-    /// (success - 50) / 50 * vote, so settling changes no votes in Map and HQ, and gives the city a
-    /// 50 percent share in MapFree. Set on the prefab to tune it.
-    /// </summary>
-    public float settleSuccess = 50f;
-
     private int result = 0;
     private float success = 0f;
 
@@ -88,7 +81,7 @@ public class EventsDialog : MonoBehaviour
     public void onSettleClick()
     {
         result = 1;
-        success = settleSuccess;
+        success = Random.Range(0, 101); // played out at once: an outcome from 0 to 100, both included
         hideClass();
     }
 

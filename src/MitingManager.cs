@@ -401,13 +401,13 @@ public class MitingManager : MonoBehaviour
             itemCounter++;
         }
 
-        // Buttons appear only once the last spawned icon has scrolled past 400, the same height
+        // Buttons appear only once the last spawned icon has reached 400, the same height
         // where PromterItem stops moving.
         if (promterButtonsState == false && itemCounter >= itemCountPerSet)
         {
             // This reads the last child, so it depends on the items of the finished set having
             // been detached.
-            if (promterItemRoot.GetChild(promterItemRoot.childCount - 1).GetComponent<RectTransform>().anchoredPosition.y > 400f)
+            if (promterItemRoot.GetChild(promterItemRoot.childCount - 1).GetComponent<RectTransform>().anchoredPosition.y >= 400f)
             {
                 showPromterButtons(true);
             }
@@ -517,7 +517,7 @@ public class MitingManager : MonoBehaviour
                                 {
                                     ScoreUtils.addData("mitingPerfect", Common.selectedLevel + 1);
                                 }
-                                Common.seperateRandomVotesToCity(_res, Common.currentCity, false, 80f);
+                                Common.seperateRandomVotesToCity(_res * 100f, Common.currentCity, false, 80f);
 
                                 SceneTransition.load("MapFree");
                             });

@@ -43,8 +43,8 @@ public class SettingsMenu : MonoBehaviour {
         insideBgr.localScale = Vector3.zero;
         insideBgr.DOScale(1, 0.3f).SetEase(Ease.OutBack);
 
-        // Only options other than the saved one are dimmed. selectedType is not seeded from
-        // Common.controllerType, so confirming without tapping an option stores 0.
+        // Only options other than the saved one are dimmed.
+        selectedType = Common.controllerType;
         for (int i = 0; i < selectionImages.Length; i++) {
             if (Common.controllerType != i) {
                 selectionImages[i].transform.localScale = new Vector3(0.8f, 0.8f, 0.8f);

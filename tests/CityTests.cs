@@ -103,6 +103,11 @@ public class CityTests : GameTest
         Assert.Equal("PARK", park.GetComponentInChildren<BuildingDescText>().normalText.text);
         Assert.Null(city.slots[0].GetComponentInChildren<FloorButton>());
         Assert.Null(Selector);
+        Assert.Equal(1000, ScoreUtils.playerData["buildings"].i);
+
+        Common.selectedGameMode = 1; // City is opened from Map in modes 0 and 1
+        city.onBackClick();
+        Assert.True(Kit.RunTo("Map"));
         Assert.Empty(Engine.Exceptions);
     }
 

@@ -15,8 +15,6 @@ public class DialogTests : GameTest
         Engine.Run(0.5f);
     }
 
-    static void SettleAsPerfect() => Kit.Prefabs.eventsDialogPrefabs.settleSuccess = 100;
-
     static string[][] Rows(RectTransform template) =>
         Enumerable.Range(0, template.parent.childCount).Select(i => template.parent.GetChild(i))
             .Where(r => r != template && r.name.StartsWith("Row"))
@@ -42,14 +40,13 @@ public class DialogTests : GameTest
     [Fact]
     public void TvShowSettleMovesVotesAndPassesTheDay()
     {
-        UnityEngine.Random.InitState(1); // no random event on the new day
-        SettleAsPerfect();
         Screens.NewGame();
+        Data.json["defaults"]["events"].SetField("ratio", 0); // no random event on the new day
         HQ hq = Screens.BuildHQ();
-        float votes = Common.getVotesForTurkiye();
+        float votes = Common.getVotes("İSTANBUL");
         hq.onTVShowClick();
-        Press(d => d.onSettleClick());
-        Assert.True(Common.getVotesForTurkiye() > votes);
+        Assert.Equal(100f, Kit.Settle(perfect: true));
+        Assert.Equal(votes + 0.01f, Common.getVotes("İSTANBUL"), 4); // (100 - 50) * vote 1 / 50 percent
         Assert.Equal(29, Common.daysLeft);
         Assert.Equal(0, Common.daysPassed);
         Assert.Equal(10000 - 1500 + 150, Common.cash); // ANKARA's city HQ pays for the day
@@ -93,13 +90,12 @@ public class DialogTests : GameTest
     [Fact]
     public void CouncilSettleMovesVotesThenWaitsItsDays()
     {
-        SettleAsPerfect();
         Screens.NewGame();
         HQ hq = Screens.BuildHQ();
-        float votes = Common.getVotesForTurkiye();
+        float votes = Common.getVotes("İSTANBUL");
         hq.onCouncilClick();
-        Press(d => d.onSettleClick());
-        Assert.True(Common.getVotesForTurkiye() > votes);
+        float success = Kit.Settle();
+        Assert.Equal(votes + (success - 50) * 1 / 50 / 100, Common.getVotes("İSTANBUL"), 4);
         Assert.Equal(8000, Common.cash);
         Assert.Equal(30, Common.councilDaysLeft);
 
@@ -131,16 +127,15 @@ public class DialogTests : GameTest
     [Fact]
     public void BoardDayCannotBeSkippedAndSettleMovesVotes()
     {
-        SettleAsPerfect();
         Screens.NewGame();
         Common.daysLeft = 25;
         Screens.BuildHQ();
         EventsDialog board = Kit.Open<EventsDialog>();
         Assert.Equal("KURULTAY", board.titleText.text);
         Assert.False(board.cancelButton.activeSelf);
-        float votes = Common.getVotesForTurkiye();
-        Press(d => d.onSettleClick());
-        Assert.True(Common.getVotesForTurkiye() > votes);
+        float votes = Common.getVotes("İSTANBUL");
+        float success = Kit.Settle();
+        Assert.Equal(votes + (success - 50) * 1 / 50 / 100, Common.getVotes("İSTANBUL"), 4);
         Assert.Equal(15, Common.boardDay);
         Assert.False(Common.checkBoardDay());
         Assert.Empty(Engine.Exceptions);
@@ -185,14 +180,13 @@ public class DialogTests : GameTest
     [Fact]
     public void RoadTripSettleMovesThereAndMarksTheCity()
     {
-        SettleAsPerfect();
         Screens.NewGame();
         float votes = Common.getVotes("İZMİR");
         MapWith("İZMİR").onRoadTripClick();
         Engine.Run(0.5f);
-        Press(d => d.onSettleClick());
+        float success = Kit.Settle();
         Assert.True(Kit.RunTo("Map"));
-        Assert.True(Common.getVotes("İZMİR") > votes);
+        Assert.Equal(votes + (success - 50) * 2 / 50 / 100, Common.getVotes("İZMİR"), 4);
         Assert.Equal("İZMİR", Common.currentCity);
         Assert.Equal(29, Common.daysLeft);
         Assert.False(Map.mitingDone);
@@ -217,15 +211,14 @@ public class DialogTests : GameTest
     [Fact]
     public void RallySettleMovesVotesAndIsDoneForTheDay()
     {
-        SettleAsPerfect();
-        Screens.NewGame();
+        Screens.NewGame(city: "İZMİR"); // no home-town bonus in ANKARA
         float votes = Common.getVotes("ANKARA");
         Map map = Screens.BuildMap();
         Assert.True(map.leftMenuItems[1].activeSelf);
         map.onMitingClick();
-        Press(d => d.onSettleClick());
+        float success = Kit.Settle();
         Assert.True(Kit.RunTo("Map"));
-        Assert.True(Common.getVotes("ANKARA") > votes);
+        Assert.Equal(votes + (success - 50) * 5 / 50 / 100, Common.getVotes("ANKARA"), 4);
         Assert.True(Map.mitingDone);
         Assert.Equal(9000, Common.cash);
         Assert.True(Screens.Node("ANKARA").mitingDone.activeSelf);
@@ -240,9 +233,9 @@ public class DialogTests : GameTest
         Screens.BuildMapFree().selectCityByGameObject(GameObject.Find("İZMİR"));
         Assert.True(MapFree.instance.leftMenuItems[0].activeSelf);
         MapFree.instance.onRoadTripClick();
-        Press(d => d.onSettleClick());
+        float success = Kit.Settle();
         Assert.True(Kit.RunTo("MapFree"));
-        Assert.Equal(0.5f, Common.getVotes("İZMİR"), 3);
+        Assert.Equal(success / 100, Common.getVotes("İZMİR"), 3);
         Assert.Equal("İZMİR", Common.currentCity);
         Assert.Equal(29, Common.daysLeft);
         Assert.Equal(10000, Common.cash);

@@ -193,4 +193,24 @@ public static class Kit
         if (ok) d.oOkClick(); else d.onCancelClick();
         Engine.Run(0.5f);
     }
+
+    /// <summary>Presses settle on the open EventsDialog and lets it close; returns the success its caller
+    /// got. Perfect seeds the random numbers so that the settle draws 100.</summary>
+    public static float Settle(bool perfect = false)
+    {
+        for (int seed = 1; perfect; seed++)
+        {
+            UnityEngine.Random.InitState(seed);
+            if (UnityEngine.Random.Range(0, 101) != 100) continue;
+            UnityEngine.Random.InitState(seed);
+            break;
+        }
+        EventsDialog d = Object.FindObjectOfType<EventsDialog>();
+        EventsDialog.ResultAction caller = d.resultAction;
+        float drawn = -1f;
+        d.resultAction = (result, success) => caller(result, drawn = success);
+        d.onSettleClick();
+        Engine.Run(0.5f);
+        return drawn;
+    }
 }

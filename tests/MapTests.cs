@@ -86,14 +86,13 @@ public class MapTests : GameTest
 
         m.onRoadTripClick();
         Engine.Run(0.5f);
-        Object.FindObjectOfType<EventsDialog>().onSettleClick();
-        Engine.Run(0.5f);
+        float success = Kit.Settle();
         Assert.True(Kit.RunTo("MapFree"));
         Assert.NotSame(m, MapFree.instance);
         Assert.Equal("İZMİR", Common.currentCity);
-        Assert.Equal(0.5f, Common.getVotes("İZMİR", 0), 3);
+        Assert.Equal(success / 100, Common.getVotes("İZMİR", 0), 3);
         Assert.Equal(29, Common.daysLeft);
-        Assert.False(ScoreUtils.playerData.HasField("racePerfect"));
+        Assert.Equal(success >= 100, ScoreUtils.playerData.HasField("racePerfect"));
         Assert.False(MapFree.instance.leftMenuItems[0].activeSelf);
 
         Common.cash = 100;
@@ -114,10 +113,7 @@ public class MapTests : GameTest
         Assert.True(m.leftMenuItems[1].activeSelf);
         m.onMitingClick();
         Engine.Run(0.5f);
-        EventsDialog d = Object.FindObjectOfType<EventsDialog>();
-        d.settleSuccess = 100f;
-        d.onSettleClick();
-        Engine.Run(0.5f);
+        Assert.Equal(100f, Kit.Settle(perfect: true));
         Assert.True(Kit.RunTo("MapFree"));
         Assert.Equal(1f, Common.getVotes("ANKARA", 0), 3);
         Assert.Equal(0f, Common.getVotes("ANKARA", 1), 3);

@@ -150,7 +150,7 @@ public class MiniGameTests : GameTest
         Assert.Equal(m.totalItemCount, m.trueItemCount);
         Assert.Equal(City, m.resultCityNameText.text);
         Home("Map");
-        Assert.Equal(votes + 3 + 2 * 0.5f, Play.Votes(City), 2);
+        Assert.Equal(votes + 5 + 2 * 0.5f, Play.Votes(City), 2);
         Assert.True(Map.mitingDone && Common.hasPropertyForCity(City, "miting"));
         Assert.Equal(1, ScoreUtils.playerData["mitingPerfect"].i);
 
@@ -158,7 +158,15 @@ public class MiniGameTests : GameTest
         m = Rally(false);
         Assert.Equal(0, m.health, 1);
         Home("Map");
-        Assert.Equal(votes - 3 + 1, Play.Votes(City), 2);
+        Assert.Equal(votes - 5 + 1, Play.Votes(City), 2);
+
+        Screens.NewGame(mode: 3);
+        Common.currentCity = "KONYA"; // level 3: each prompt stops at exactly 400
+        Common.selectedLevel = Common.getCityLevel("KONYA");
+        Rally(true);
+        Kit.Answer(true);
+        Assert.True(Kit.RunTo("MapFree"));
+        Assert.Equal(100f, Play.Votes("KONYA"), 2); // the perfect rally's share in percent
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -261,10 +269,10 @@ public class MiniGameTests : GameTest
         SettingsDialog dialog = Kit.Prefabs.settingsDialogPrefab;
         dialog.musicImage.transform.SetParent(SplashScene.Child(dialog.transform, "MusicButton"), false);
         Play.Campaign();
-        Common.guards = 1;
+        Common.guards = Data.json["defaults"]["guard"]["max"].i; // a quit costs votes even with every guard
         var games = new (string scene, Func<MonoBehaviour> build, Action pause, string back, float penalty)[]
         {
-            ("Miting", BuildMiting, () => MitingManager.instance.onPauseClick(), "Map", -3 + 1),
+            ("Miting", BuildMiting, () => MitingManager.instance.onPauseClick(), "Map", -5 + 4),
             ("TVShow", BuildTV, () => TV.instance.onPauseClick(), "HQ", -1),
             ("Board", BuildBoard, () => Board.instance.onPauseClick(), "HQ", -1),
             ("Council", BuildCouncil, () => Council.instance.onPauseClick(), "HQ", -1),

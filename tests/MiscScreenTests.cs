@@ -86,6 +86,12 @@ public class MiscScreenTests : GameTest
         Engine.Run(0.5f);
         Assert.False(confirmed);
         Assert.Equal(2, Common.controllerType);
+
+        SettingsMenu.show();
+        Engine.Run(0.5f);
+        Object.FindObjectOfType<SettingsMenu>().onSelectlick(); // the saved choice confirmed as shown
+        Engine.Run(0.5f);
+        Assert.Equal(2, Common.controllerType);
         Assert.Empty(Engine.Exceptions);
     }
 

@@ -221,8 +221,8 @@ public class RaceTests : GameTest
         float sandik = gm.sandik;
         Assert.False(touch.controllerRoots[1].activeSelf);
         Assert.True(Engine.RunUntil(() => { bus.onVoteButtonClick(); return !bus.challangeMode; }, 20));
-        Assert.True(gm.sandik >= sandik + 20 - 0.01f);
-        Assert.True(ScoreUtils.playerData["passOthers"].i >= 3);
+        Assert.Equal(sandik + 20, gm.sandik, 2);
+        Assert.Equal(3, ScoreUtils.playerData["passOthers"].i);
         Assert.True(rival == null);
         Assert.True(touch.controllerRoots[1].activeSelf);
 

@@ -300,6 +300,7 @@ namespace UnityEngine
                     }
                 }
                 finally { Time.s_inFixedStep = false; }
+                ProcessDestroys(); // delayed destroys also run at the end of each fixed step
             }
         }
 

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): Object, the base of every engine object.
 // Not the engine; written for this project's scripts. A destroyed object compares equal to null and
-// is false as a bool; Destroy takes effect at the end of the frame;
+// is false as a bool; Destroy takes effect at the end of the fixed step or the frame;
 // Instantiate clones a whole hierarchy (see Cloner.cs).
 using System;
 using System.Collections.Generic;
