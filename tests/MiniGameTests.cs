@@ -55,7 +55,21 @@ public class MiniGameTests : GameTest
         {
             c.mainCamera = cam;
             Animate(c.leaderGamobjects);
+            foreach (GameObject leader in c.leaderGamobjects) LeaderClips(leader);
         });
+    }
+
+    /// <summary>The leader model's script and its clips' events (engine data): the hit of a punch or a
+    /// kick, and the end of every move.</summary>
+    static void LeaderClips(GameObject leader)
+    {
+        leader.AddComponent<CouncilLeader>();
+        Animator animator = leader.GetComponent<Animator>();
+        animator.AddClipEvent("left", 0.15f, "punchHit", 0);
+        animator.AddClipEvent("right", 0.15f, "punchHit", 1);
+        animator.AddClipEvent("kick", 0.3f, "kickHit");
+        foreach (string move in new[] { "left", "right", "kick", "duck", "leftPunched", "rightPunched" })
+            animator.AddClipEvent(move, 0.4f, "moveEnd");
     }
 
     /// <summary>Plays the rally: each time the prompter buttons are up, presses for the oldest unchecked
@@ -236,6 +250,34 @@ public class MiniGameTests : GameTest
         Assert.Equal(0, council.health, 1);
         Home("HQ");
         Assert.Equal(votes - 1, Play.Votes(City), 2);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void CouncilLeaderKnocksOutTheDeputyInReachWithTheMatchingPressAndMovesAgain()
+    {
+        Play.Campaign();
+        Council council = OpenCouncil();
+        council.StopCoroutine(council.deputyGeneratorCoroutine); // the deputies come when the test sends them
+        Deputy Send() { council.spawnDeputy(); return Object.FindObjectsOfType<Deputy>().Last(); }
+        bool Out(Deputy d) => d.animator.triggers.Contains("defeated");
+        void Press(Deputy d) { if (d.side == 0) council.onLeftClick(); else council.onRightClick(); }
+
+        Deputy near = Send();
+        Engine.Run(1.5f);
+        Deputy far;
+        do far = Send(); while (far.side == near.side);
+        Assert.True(Engine.RunUntil(() => near.transform.localPosition.z > 3.5f, 2));
+        Press(far); // a punch, as a deputy is near, to the far one's side: out of reach
+        Assert.False(council.canLeaderPunch);
+        Engine.Run(0.3f);
+        Assert.False(Out(far) || Out(near));
+        Assert.True(Engine.RunUntil(() => council.canLeaderPunch, 0.5f));
+
+        Press(near);
+        Engine.Run(0.3f);
+        Assert.True(Out(near));
+        Assert.False(Out(far));
         Assert.Empty(Engine.Exceptions);
     }
 
