@@ -2,7 +2,7 @@ using UnityEngine;
 
     public static class ColorExtensions
     {
-        public static void reduce(this Color _color, float reduseAmount)
+        public static void reduce(this ref Color _color, float reduseAmount)
         {
             _color = new Color(_color.r * reduseAmount, _color.g * reduseAmount, _color.b * reduseAmount);
         }

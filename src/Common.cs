@@ -805,7 +805,7 @@ public class Common
 						if(theRulerPartyId > -1) 
 						{
 							_badPartyId = theRulerPartyId;
-							Common.setBuildingForCity(Common.turkiye.keys[_randomCityId], _building, _randomBuild, Data.json["defaults"][_randomBuild]["life"].i, _randomBuildingId2, -1);
+							Common.setBuildingForCity(Common.turkiye.keys[_randomCityId], _building, _randomBuild, Data.json["defaults"][_randomBuild]["life"].i, _randomBuildingId2, _badPartyId);
 							NewsPaperDialog.show(Data.parties.list[_badPartyId]["name"].str + " GENEL BAŞKANI " + Common.turkiye.keys[_randomCityId]  + " ŞEHRİNDE",  
 							string.Format(Data.getMsg("NEWSPAPER_OPENING_DETAIL"), Data.parties.list[_badPartyId]["name"].str,  Common.turkiye.keys[_randomCityId], Data.json["defaults"][_randomBuild]["title"].str), _badPartyId);     
 						}    
@@ -915,8 +915,8 @@ public class Common
     }
 
     /// <summary>
-    /// Changes only the cached map and does not save. nextVotesPeriod relies on a later save to
-    /// persist the removal.
+    /// Changes only the cached map and does not save. nextVotesPeriod saves the map after its
+    /// removals.
     /// </summary>
     public static void deletePropertyForCity(string _cityName, string _property) {
         string _partiId = Common.selectedBus.ToString();
@@ -947,6 +947,7 @@ public class Common
                 Common.deletePropertyForCity(Common.turkiye.keys[i], "miting");
                 Common.deletePropertyForCity(Common.turkiye.keys[i], "roadTrip");
             }
+            SecuredPlayerPrefs.SetString("turkiye2018" + prefSuffix, Common.turkiye.ToString());
         }
 
         Common.guards = 0;

@@ -56,7 +56,9 @@ public class HQ : MonoBehaviour
 
         Common.setTexts();
 
-        if (Common.daysPassed > 0)
+        // passDayAnimation checks the voting day itself.
+        bool _dayPassed = Common.daysPassed > 0;
+        if (_dayPassed)
             passDayAnimation();
 
         if (Common.selectedLeader == 0)
@@ -70,7 +72,8 @@ public class HQ : MonoBehaviour
             leaderGamobjects[1].SetActive(true);
         }
 
-        checkVotesDay();
+        if (!_dayPassed)
+            checkVotesDay();
 
 
         StartCoroutine(checkRewardedVideo());

@@ -67,7 +67,7 @@ public class Helpers {
 
         if (Mathf.Abs(_smooth - _destination) < _tol)
         {
-            return _destination;
+            return _destination - _source;
         }
 
         if (_source < _destination)

@@ -151,6 +151,9 @@ public class Map : MonoBehaviour {
 	void refreshMap() {
 		int hqCount = 0;
 		for (int i = 0; i < mapRoot.childCount; i++) {
+			foreach (MapNode oldNode in mapRoot.GetChild(i).GetComponentsInChildren<MapNode>()) {
+				Destroy(oldNode.transform.parent.gameObject); // the marker of the refresh before
+			}
 			GameObject dummy = new GameObject();
 			dummy.transform.SetParent(mapRoot.GetChild(i));
 			dummy.transform.localEulerAngles = Vector3.zero;
@@ -254,6 +257,7 @@ public class Map : MonoBehaviour {
 			} else {
 				mat.SetColor("_Color", Color.gray);
 			}
+			Destroy(tempMapCityGo.GetComponent<MeshRenderer>().material);
 			tempMapCityGo.GetComponent<MeshRenderer>().material = mat;
 
 
@@ -290,7 +294,7 @@ public class Map : MonoBehaviour {
 
 		for (int i = 0; i < (surveyStateWide ? Data.parties.Count : 5); i++) {
 
-			if (!surveyStateWide && sortedPartyIndexList[i] == Common.selectedBus && sortedPartyIndexList[i] != 5) {
+			if (!surveyStateWide && sortedPartyIndexList[i] == Common.selectedBus && i != 5) {
 				partyStats[i].bgrImage.color = new Color(0.9f, 0.9f, 0.9f);
 			} else if (surveyStateWide && sortedPartyIndexList[i] == Common.selectedBus ) {
 				partyStats[i].bgrImage.color = new Color(0.9f, 0.9f, 0.9f);
@@ -354,6 +358,7 @@ public class Map : MonoBehaviour {
 		} else {
 			mat.SetColor("_Color", Color.gray);
 		}
+		Destroy(selectedCityTransform.GetComponent<MeshRenderer>().material);
 		selectedCityTransform.GetComponent<MeshRenderer>().material = mat;
 
 
@@ -384,7 +389,7 @@ public class Map : MonoBehaviour {
 
 		JSONObject sorted = isResultScreen ? Common.getAllVotesForCity(_cityName) : Common.getAllVotesForCitySurvey(_cityName);
 		for (int i = 0; i < (surveyStateWide ? Data.parties.Count : 5); i++) {
-			if (!surveyStateWide && sortedPartyIndexList[i] == Common.selectedBus && sortedPartyIndexList[i] != 5) {
+			if (!surveyStateWide && sortedPartyIndexList[i] == Common.selectedBus && i != 5) {
 				partyStats[i].bgrImage.color = new Color(0.9f, 0.9f, 0.9f);
 			} else if (surveyStateWide && sortedPartyIndexList[i] == Common.selectedBus ) {
 				partyStats[i].bgrImage.color = new Color(0.9f, 0.9f, 0.9f);

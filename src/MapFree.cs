@@ -64,9 +64,11 @@ public class MapFree : MonoBehaviour
     this.mapBgrLayerMask = LayerMask.GetMask("mapBgr");
     this.mapCityLayerMask = LayerMask.GetMask("mapCity");
     this.refreshMap();
+    // passDayAnimation checks the voting day itself.
     if (Common.daysPassed > 0)
       this.passDayAnimation();
-    this.checkVotesDay();
+    else
+      this.checkVotesDay();
   }
 
   private void checkVotesDay()
@@ -127,9 +129,11 @@ public class MapFree : MonoBehaviour
     float num1 = 0.0f;
     for (int childIndex = 0; childIndex < this.mapRoot.childCount; ++childIndex)
     {
-      // Each refresh adds a new holder object and MapNode under every province without removing
-      // earlier ones. The holder is placed at the centre of the mesh bounds, then pushed to a
-      // fixed local depth so the label sits just above the province surface.
+      // Each refresh replaces the holder object and MapNode under every province. The holder is
+      // placed at the centre of the mesh bounds, then pushed to a fixed local depth so the label
+      // sits just above the province surface.
+      foreach (MapNode oldNode in this.mapRoot.GetChild(childIndex).GetComponentsInChildren<MapNode>())
+        Object.Destroy((Object) ((Component) oldNode).transform.parent.gameObject);
       GameObject gameObject = new GameObject();
       gameObject.transform.SetParent(this.mapRoot.GetChild(childIndex));
       gameObject.transform.localEulerAngles = Vector3.zero;
@@ -207,6 +211,7 @@ public class MapFree : MonoBehaviour
         material.SetColor("_Color", Helpers.HexToColor(Data.parties.list[Common.getCityChamp(((Object) gameObject).name)]["color"].str));
       else
         material.SetColor("_Color", Color.gray);
+      Object.Destroy((Object) gameObject.GetComponent<MeshRenderer>().material);
       gameObject.GetComponent<MeshRenderer>().material = material;
       if (((Object) gameObject).name == Common.currentCity)
       {
@@ -248,9 +253,9 @@ public class MapFree : MonoBehaviour
     // must hold at least Data.parties.Count entries.
     for (int index = 0; index < (!this.surveyStateWide ? 5 : Data.parties.Count); ++index)
     {
-      // In narrow mode the row at index 5 stands for the grouped remainder, so party 5 is not
-      // highlighted there even when it is the player's party.
-      if (!this.surveyStateWide && intList[index] == Common.selectedBus && intList[index] != 5)
+      // In narrow mode the row at index 5 stands for the grouped remainder, so it is not
+      // highlighted as the player's party.
+      if (!this.surveyStateWide && intList[index] == Common.selectedBus && index != 5)
         this.partyStats[index].bgrImage.color = new Color(0.9f, 0.9f, 0.9f);
       else if (this.surveyStateWide && intList[index] == Common.selectedBus)
         this.partyStats[index].bgrImage.color = new Color(0.9f, 0.9f, 0.9f);
@@ -306,6 +311,7 @@ public class MapFree : MonoBehaviour
       material.SetColor("_Color", Helpers.HexToColor(Data.parties.list[Common.getCityChamp(((Object) this.selectedCityTransform).name)]["color"].str));
     else
       material.SetColor("_Color", Color.gray);
+    Object.Destroy((Object) ((Component) this.selectedCityTransform).GetComponent<MeshRenderer>().material);
     ((Component) this.selectedCityTransform).GetComponent<MeshRenderer>().material = material;
     for (int index = 0; index < Data.parties.Count; ++index)
     {
@@ -337,7 +343,7 @@ public class MapFree : MonoBehaviour
     JSONObject allVotesForCity = Common.getAllVotesForCity(_cityName);
     for (int index = 0; index < (!this.surveyStateWide ? 5 : Data.parties.Count); ++index)
     {
-      if (!this.surveyStateWide && intList[index] == Common.selectedBus && intList[index] != 5)
+      if (!this.surveyStateWide && intList[index] == Common.selectedBus && index != 5)
         this.partyStats[index].bgrImage.color = new Color(0.9f, 0.9f, 0.9f);
       else if (this.surveyStateWide && intList[index] == Common.selectedBus)
         this.partyStats[index].bgrImage.color = new Color(0.9f, 0.9f, 0.9f);

@@ -104,13 +104,17 @@ public class MessageDialog : MonoBehaviour
     {
         insideBgr.DOScale(0, 0.3f).SetEase(Ease.InBack).OnComplete(() =>
         {
-            if (mTimeScale == 0f)
+            if (m_instance != null && m_instance != this)
+            {
+                m_instance.mTimeScale = mTimeScale; // a newer dialog is open: it restores the scale from before this one
+            }
+            else if (mTimeScale == 0f)
             {
                 Time.timeScale = 0f; // disabled the pausing case
             }
             else
             {
-                Time.timeScale = 1f; // start playing game
+                Time.timeScale = mTimeScale; // start playing game
             }
 
             if (resultAction != null)

@@ -71,6 +71,11 @@ public class Result2023Dialog : MonoBehaviour
 
     public Result2023Dialog showClass(ResultAction _resultAction)
     {
+        // hideClass only deactivates the dialog, so a later show reactivates it and starts again
+        // from the vote table, without the bonus rows of the show before.
+        gameObject.SetActive(true);
+        panels[0].localScale = Vector3.one;
+        foreach (ScoreBonusItem _oldItem in scoreBonusContents.GetComponentsInChildren<ScoreBonusItem>()) Destroy(_oldItem.gameObject);
         panels[1].localScale = Vector3.zero;
 
         resultAction = _resultAction;
@@ -80,14 +85,20 @@ public class Result2023Dialog : MonoBehaviour
 
         health = 0f;
 
-        // Hides the custom party row unless the player chose the custom party.
+        // Shows the custom party row only when the player chose the custom party.
         if (Common.selectedBus != 11)
         {
             partyStats[11].gameObject.SetActive(false);
         }
+        else
+        {
+            partyStats[11].gameObject.SetActive(true);
+        }
 
-        // The lists are appended to, so a second showClass on the same instance would grow them
-        // past the party count.
+        // The sums start again from zero, so a second showClass on the same instance counts once.
+        allPartyVotes.Clear();
+        allPartySurveyVotes.Clear();
+        _totalNufus = 0f;
         for (var i = 0; i < Data.parties.Count; i++)
         {
             allPartyVotes.Add(0f);

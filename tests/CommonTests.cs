@@ -330,6 +330,21 @@ public class CommonTests : GameTest
     }
 
     [Fact]
+    public void ColorReduceDarkensTheCallersColor()
+    {
+        Color c = new Color(0.8f, 0.4f, 0.2f);
+        c.reduce(0.5f);
+        Assert.Equal(new Color(0.4f, 0.2f, 0.1f), c);
+    }
+
+    [Fact]
+    public void SmoothCloseDiffWithinToleranceGivesTheRestOfTheWay()
+    {
+        Engine.Frame();
+        Assert.Equal(0.01f, Helpers.smoothCloseDiff(9.99f, 10f, 1f, 0.1f), 4);
+    }
+
+    [Fact]
     public void ResultTalliesScoreFromPlayerData()
     {
         Result2023Dialog prefab = Kit.Prefabs.result2023DialogPrefab;

@@ -344,6 +344,24 @@ public class DialogTests : GameTest
         Assert.Empty(Engine.Exceptions);
     }
 
+    // ---------------- Message
+
+    [Fact]
+    public void MessageShownWhileAnotherShrinksStillResumesTheGame()
+    {
+        Kit.Open("HQ");
+        MessageDialog.show("first");
+        Engine.Run(0.5f);
+        Message.oOkClick();
+        MessageDialog.show("second"); // comes while the first one shrinks
+        Engine.Run(0.5f);
+        Assert.Equal("second", Kit.Shown());
+        Assert.Equal(0f, Time.timeScale);
+        Kit.Answer();
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Empty(Engine.Exceptions);
+    }
+
     // ---------------- Balance and leaderboard
 
     [Fact]

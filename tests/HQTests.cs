@@ -75,6 +75,17 @@ public class HQTests : GameTest
     }
 
     [Fact]
+    public void HQ_StartAfterTheLastDayAsksForTheVotesOnce()
+    {
+        Screens.NewGame();
+        Common.daysLeft = 1;
+        Common.daysPassed = 1;
+        Screens.BuildHQ();
+        Assert.Equal(Kit.Msg("LET_THE_VOTES_BEGIN"), Assert.Single(Object.FindObjectsOfType<MessageDialog>()).messageText.text);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void HQ_WatchVideoWithNoAdReadyStillPaysThroughTheFallback()
     {
         Screens.NewGame();

@@ -201,6 +201,40 @@ public class MapTests : GameTest
         Assert.Empty(Engine.Exceptions);
     }
 
+    [Fact]
+    public void MapFree_StartAfterTheLastDayAsksForTheVotesOnce()
+    {
+        FreeGame(2);
+        Common.daysLeft = 1;
+        Common.daysPassed = 1;
+        OpenMapFree();
+        Assert.Equal(Kit.Msg("LET_THE_VOTES_BEGIN"), Assert.Single(Object.FindObjectsOfType<MessageDialog>()).messageText.text);
+        Assert.Equal(0, Common.daysLeft);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void Result_ShownAgainAfterOkAppearsWithTheSameTotals()
+    {
+        ResultPrefab();
+        Screens.NewGame();
+        Kit.Open("HQ");
+        Result2023Dialog r = Result2023Dialog.show(null);
+        Engine.Run(36f);
+        float votes = ScoreUtils.votesTotal, score = ScoreUtils.scoreTotal;
+        int rows = r.scoreBonusContents.childCount;
+        r.oOkClick();
+
+        Assert.Same(r, Result2023Dialog.show(null));
+        Assert.True(r.gameObject.activeSelf);
+        Assert.Equal(Vector3.one, r.panels[0].localScale);
+        Engine.Run(36f);
+        Assert.Equal(votes, ScoreUtils.votesTotal, 4);
+        Assert.Equal(score, ScoreUtils.scoreTotal, 2);
+        Assert.Equal(rows, r.scoreBonusContents.childCount);
+        Assert.Empty(Engine.Exceptions);
+    }
+
     // ---- Map (modes 0 and 1) ----
 
     static void NoRandomEvents() => Data.json["defaults"]["events"].SetField("ratio", 0);
