@@ -116,7 +116,8 @@ public class AdManager : MonoBehaviour
         if (instance.bannerView !=null)
         {
             instance.bannerView.Destroy();
-            instance = null;
+            instance.bannerView = null;
+            isBannerOnAir = false;
         }
     }
     #endregion
@@ -197,6 +198,7 @@ public class AdManager : MonoBehaviour
     /// </summary>
     public void HandleAdFailedToLoad(object sender, AdFailedToLoadEventArgs args)
     {
+        bannerView.Destroy();
         bannerView = null;
         isBannerOnAir = false;
     }
@@ -216,6 +218,7 @@ public class AdManager : MonoBehaviour
 	public void HandleAdClosed(object sender, EventArgs args)
     {
         // Same reset as a failed load, so a closed banner can be requested again.
+        bannerView.Destroy();
         bannerView = null;
         isBannerOnAir = false;
     }
@@ -351,6 +354,8 @@ public class AdManager : MonoBehaviour
     public void RequestBanner()
     {
         string adUnitId = "YOUR_ADMOB_BANNER_AD_UNIT_ID";
+        // A banner still loading is destroyed before it is replaced, as in RequestInterstitial.
+        if (bannerView != null) { bannerView.Destroy(); }
         // Full-width banner, 50 units tall, anchored top-left.
         bannerView = new BannerView(adUnitId, new AdSize(AdSize.FullWidth, 50), AdPosition.TopLeft);
         bannerView.OnAdLoaded += HandleAdLoaded;

@@ -16,6 +16,12 @@ public class CloudMessagingUtils : MonoBehaviour
 		FirebaseMessaging.MessageReceived += OnMessageReceived;
 	}
 
+	public void OnDestroy()
+	{
+		FirebaseMessaging.TokenReceived -= OnTokenReceived;
+		FirebaseMessaging.MessageReceived -= OnMessageReceived;
+	}
+
 	/// <summary>
 	/// Token and sender are only logged here; nothing is stored or sent.
 	/// </summary>

@@ -341,7 +341,7 @@ public class Council : MonoBehaviour
     {
         if (canLeaderPunch || isCombine)
         {
-            if (hasShortRangeDeputy(0))
+            if (hasShortRangeDeputy(1))
             {
                 leaderAnim.SetTrigger("right");
             }
@@ -359,7 +359,7 @@ public class Council : MonoBehaviour
         {
             if (deputies[i] != null)
             {
-                if (deputies[i].transform.localPosition.z > 3.5f)
+                if (deputies[i].transform.localPosition.z > 3.5f && _side == deputies[i].side)
                 {
                     return true;
                 }

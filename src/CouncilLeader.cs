@@ -8,13 +8,13 @@ using UnityEngine;
 /// </summary>
 public class CouncilLeader : MonoBehaviour
 {
-    // A punch is thrown when a deputy is within 3.5 (Council.hasShortRangeDeputy) and reaches that far.
+    // A punch is thrown when a deputy on its side is within 3.5 (Council.hasShortRangeDeputy) and reaches that far.
     public void punchHit(int _side)
     {
         Council.instance.checkDeputies(_side, 3.5f);
     }
 
-    // A kick is thrown when no deputy is within 3.5, so it reaches any deputy on its side.
+    // A kick is thrown when no deputy on its side is within 3.5, so it reaches any deputy on that side.
     public void kickHit()
     {
         Council.instance.checkDeputies(Council.instance.kickSide, 0f);

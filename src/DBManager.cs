@@ -273,6 +273,7 @@ public class DBManager : MonoBehaviour {
 				}
 			}
 		}
+		www.Dispose();
 	}
     #endregion
 }

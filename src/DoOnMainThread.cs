@@ -1,5 +1,5 @@
 using UnityEngine;
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System;
 
 public class DoOnMainThread : MonoBehaviour {
@@ -7,10 +7,10 @@ public class DoOnMainThread : MonoBehaviour {
     /// Other threads enqueue here, and this Update drains it, so actions run on Unity's main
     /// thread.
     /// </summary>
-    public static readonly Queue<Action> ExecuteOnMainThread = new Queue<Action>();
+    public static readonly ConcurrentQueue<Action> ExecuteOnMainThread = new ConcurrentQueue<Action>();
     public virtual void Update() {
-        while (ExecuteOnMainThread.Count > 0) {
-            ExecuteOnMainThread.Dequeue().Invoke();
+        while (ExecuteOnMainThread.TryDequeue(out Action action)) {
+            action.Invoke();
         }
     }
 }

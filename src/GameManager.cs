@@ -390,8 +390,8 @@ public class GameManager : MonoBehaviour
 
     void backFromPause()
     {
-        // The countdown tweens run in scaled time, so the last callback that sets the time scale
-        // back to 1 depends on tweens that run while the time scale is zero.
+        // The countdown tweens, like the pause dialog's, ignore the time scale (the project's DOTween
+        // setting), so they run while it is zero and the last callback sets it back to 1.
         Time.timeScale = 0;
         countDownText.text = "3";
         countDownText.gameObject.SetActive(true);

@@ -265,8 +265,8 @@ public class MitingManager : MonoBehaviour
     
 
     /// <summary>
-    /// A hint presses the correct button for the oldest unchecked item; cost grows by one first, so
-    /// the first hint charges 2.
+    /// A hint presses the correct button for the oldest unchecked item and charges the shown cost,
+    /// which then grows by one.
     /// </summary>
     public void onHintButtonClick()
     {
@@ -289,8 +289,8 @@ public class MitingManager : MonoBehaviour
                 if (pbt != null && pbt.itemId == promterButtonRoot.GetChild(i).GetComponent<PromterButton>().itemId)
                 {
                     promterButtonRoot.GetChild(i).GetComponent<PromterButton>().onClick();
-                    hintCost++;
                     Common.cash -= hintCost;
+                    hintCost++;
                     hintButtonRefresh();
                     break;
                 }

@@ -78,7 +78,8 @@ public class Muhalif : MonoBehaviour {
                 owner.addPoints(-Time.deltaTime * owner.levelData["muhalifPoint"].f * unlems.Count);
             }
 
-            if (owner.isGameEnd) {
+            // A supporter whose time ran out has already sat above.
+            if (isTalking && owner.isGameEnd) {
                 preSit();
                 sit();
             }

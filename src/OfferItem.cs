@@ -19,6 +19,8 @@ public class OfferItem : MonoBehaviour {
 
     public JSONObject json;
 
+    private Texture2D iconTexture;
+
     //
 
     public void init(JSONObject _json, OffersDialog _owner) {
@@ -57,10 +59,11 @@ public class OfferItem : MonoBehaviour {
         if (!string.IsNullOrEmpty(www.error))
         {
             Debug.Log("eror: " + www.error);
+            www.Dispose();
         }
         else
         {
-            Texture2D newTex = new Texture2D(0, 0, Helpers.preferedFormat, false);
+            Texture2D newTex = iconTexture = new Texture2D(0, 0, Helpers.preferedFormat, false);
             www.LoadImageIntoTexture(newTex);
 
             DestroyImmediate(www.texture);
@@ -69,6 +72,12 @@ public class OfferItem : MonoBehaviour {
             iconImage.texture = newTex;
             iconImage.gameObject.SetActive(true);
         }
+    }
+
+    // The icon's texture was made at runtime, so it goes with the item.
+    void OnDestroy()
+    {
+        Destroy(iconTexture);
     }
 
     public void setState()

@@ -22,6 +22,7 @@ public class SongSelector : MonoBehaviour
     public Text downloadProgressText;
 
     private Coroutine downloadCoroutine;
+    private UnityWebRequest downloadRequest;
 
     private int playingMusicId = -1;
 
@@ -92,6 +93,9 @@ public class SongSelector : MonoBehaviour
     public void cancelDownload()
     {
         StopCoroutine(downloadCoroutine);
+        // The transfer is stopped and its file released before the file is deleted.
+        downloadRequest.Abort();
+        downloadRequest.Dispose();
         System.IO.File.Delete(Application.persistentDataPath + "/" + currentSelectedPath + ".mp3");
         waitForLoadPanel.SetActive(false);
         downloadItem.SetActive(false);
@@ -195,7 +199,7 @@ public class SongSelector : MonoBehaviour
 
         yield return new WaitForEndOfFrame();
 
-        UnityWebRequest uwr = new UnityWebRequest(Common.SITE_ROOT + "mp3/" + _path + ".mp3", "GET");
+        UnityWebRequest uwr = downloadRequest = new UnityWebRequest(Common.SITE_ROOT + "mp3/" + _path + ".mp3", "GET");
         uwr.downloadHandler = new DownloadHandlerFile(Application.persistentDataPath + "/" + _path + ".mp3");
         uwr.SendWebRequest();
 
@@ -217,10 +221,14 @@ public class SongSelector : MonoBehaviour
         if (uwr.isNetworkError || uwr.isHttpError)
         {
             Debug.LogError(uwr.error);
+            uwr.Dispose();
+            // A partial file or an error page is not kept as the song.
+            System.IO.File.Delete(Application.persistentDataPath + "/" + _path + ".mp3");
         }
         else
         {
             Debug.Log("File successfully downloaded and saved to " + _path);
+            uwr.Dispose();
             // Re-entering playMusic now finds the file on disk and goes on to load and play it.
             playMusic(_id);
         }
@@ -259,6 +267,10 @@ public class SongSelector : MonoBehaviour
             setPlayingItem(contentsRoot.GetChild(_id).GetComponent<SongItem>());
             playingMusicId = _id;
             yield return new WaitForEndOfFrame();
+            waitForLoadPanel.SetActive(false);
+        }
+        else
+        {
             waitForLoadPanel.SetActive(false);
         }
     }

@@ -88,6 +88,7 @@ public class TVitem : MonoBehaviour {
 
     void Update() {
         if (TV.instance.gameEndState) {
+            if (bgrFadeTween != null) bgrFadeTween.Kill();
             if (fadeTween != null) fadeTween.Kill();
             if (mainTween != null) mainTween.Kill();
             Destroy(gameObject);

@@ -1,5 +1,9 @@
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -206,6 +210,62 @@ public class ConvoyTests : GameTest
         Engine.Run(0.5f);
         Assert.Same(sounds.defaultClip, sounds.music.clip);
         Assert.True(sounds.music.isPlaying);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    /// <summary>Opens the song list with song 1 bought.</summary>
+    SongSelector OpenSongs()
+    {
+        OpenConvoy();
+        Common.buyItem("song1");
+        convoy.onBuySongClick();
+        Engine.Run(0.5f);
+        return Object.FindObjectOfType<SongSelector>();
+    }
+
+    [Fact]
+    public void ACancelledSongDownloadLeavesNoFile()
+    {
+        SongSelector selector = OpenSongs();
+        var slow = new TcpListener(IPAddress.Loopback, 0); // a server that answers 0.5 s after the request
+        slow.Start();
+        Common.SITE_ROOT = "http://127.0.0.1:" + ((IPEndPoint)slow.LocalEndpoint).Port + "/";
+        var asked = new ManualResetEventSlim();
+        Task answer = Task.Run(() =>
+        {
+            using TcpClient client = slow.AcceptTcpClient();
+            var stream = client.GetStream();
+            var reader = new StreamReader(stream);
+            while (!string.IsNullOrEmpty(reader.ReadLine())) { }
+            asked.Set();
+            Thread.Sleep(500);
+            byte[] reply = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 4\r\n\r\nsong");
+            try { stream.Write(reply, 0, reply.Length); } catch (IOException) { } // the request was aborted
+        });
+        Rows[1].playTestSong();
+        Engine.Frame();
+        Assert.True(asked.Wait(5000));
+        Assert.True(selector.downloadItem.activeSelf);
+        selector.cancelDownload();
+        answer.Wait();
+        slow.Stop();
+        Thread.Sleep(300);
+        Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "kyp_marsi.mp3")));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ASongFileThatCannotBeReadLeavesTheListUsable()
+    {
+        SongSelector selector = OpenSongs();
+        string file = Path.Combine(Application.persistentDataPath, "kyp_marsi.mp3");
+        File.WriteAllBytes(file, new byte[4]);
+        Rows[1].playTestSong();
+        Assert.True(selector.waitForLoadPanel.activeSelf);
+        File.Delete(file); // gone before it is read
+        Engine.Run(1);
+        Assert.Null(selector.musicPlayer.clip);
+        Assert.False(selector.waitForLoadPanel.activeSelf);
         Assert.Empty(Engine.Exceptions);
     }
 }

@@ -185,6 +185,22 @@ public class MiniGameTests : GameTest
     }
 
     [Fact]
+    public void RallyHintChargesTheCostItShows()
+    {
+        Play.Campaign();
+        Kit.Open("Miting", () => BuildMiting());
+        MitingManager m = MitingManager.instance;
+        Assert.True(Engine.RunUntil(() => m.hintButton.interactable, 30));
+        Common.cash = int.Parse(m.hintButtonText.text);
+        m.hintButtonRefresh();
+        Assert.True(m.hintButton.interactable);
+        m.onHintButtonClick();
+        Assert.Equal(0, Common.cash);
+        Assert.Equal("2", m.hintButtonText.text);
+        Assert.False(m.hintButton.interactable);
+    }
+
+    [Fact]
     public void TVShowAppliesItsVotesToEveryCityForAWinAndALoss()
     {
         Play.Campaign();
@@ -254,7 +270,7 @@ public class MiniGameTests : GameTest
     }
 
     [Fact]
-    public void CouncilLeaderKnocksOutTheDeputyInReachWithTheMatchingPressAndMovesAgain()
+    public void CouncilLeaderKicksTheFarDeputyAndPunchesTheNearOneOnTheirSidesAndMovesAgain()
     {
         Play.Campaign();
         Council council = OpenCouncil();
@@ -262,22 +278,24 @@ public class MiniGameTests : GameTest
         Deputy Send() { council.spawnDeputy(); return Object.FindObjectsOfType<Deputy>().Last(); }
         bool Out(Deputy d) => d.animator.triggers.Contains("defeated");
         void Press(Deputy d) { if (d.side == 0) council.onLeftClick(); else council.onRightClick(); }
+        Animator leader = council.leaderGamobjects.First(g => g.activeSelf).GetComponent<Animator>();
 
         Deputy near = Send();
         Engine.Run(1.5f);
         Deputy far;
         do far = Send(); while (far.side == near.side);
         Assert.True(Engine.RunUntil(() => near.transform.localPosition.z > 3.5f, 2));
-        Press(far); // a punch, as a deputy is near, to the far one's side: out of reach
+        Press(far); // no deputy is near on the far one's side
+        Assert.Equal("kick", leader.triggers.Last());
         Assert.False(council.canLeaderPunch);
-        Engine.Run(0.3f);
-        Assert.False(Out(far) || Out(near));
         Assert.True(Engine.RunUntil(() => council.canLeaderPunch, 0.5f));
+        Assert.True(Out(far));
+        Assert.False(Out(near));
 
         Press(near);
+        Assert.Equal(near.side == 0 ? "left" : "right", leader.triggers.Last());
         Engine.Run(0.3f);
         Assert.True(Out(near));
-        Assert.False(Out(far));
         Assert.Empty(Engine.Exceptions);
     }
 

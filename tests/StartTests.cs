@@ -40,6 +40,27 @@ public class StartTests : GameTest
     }
 
     [Fact]
+    public void ActionsQueuedFromAnotherThreadWhileUpdateRunsEachRunOnce()
+    {
+        DoOnMainThread pump = Kit.Make<DoOnMainThread>();
+        int sent = 0, ran = 0;
+        bool stop = false;
+        Action action = () => ran++;
+        var worker = new System.Threading.Thread(() =>
+        {
+            while (!System.Threading.Volatile.Read(ref stop))
+                if (DoOnMainThread.ExecuteOnMainThread.Count < 100) { DoOnMainThread.ExecuteOnMainThread.Enqueue(action); sent++; }
+        });
+        worker.Start();
+        var watch = System.Diagnostics.Stopwatch.StartNew();
+        while (watch.ElapsedMilliseconds < 500) pump.Update(); // a race: both run for half a second
+        System.Threading.Volatile.Write(ref stop, true);
+        worker.Join();
+        pump.Update();
+        Assert.Equal(sent, ran);
+    }
+
+    [Fact]
     public void EarlierSaveIsMigratedIntoPerModeKeys()
     {
         string dir = Application.persistentDataPath;

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine.Networking): UnityWebRequest and its download handlers.
 // Not the engine; written for this project's scripts. A real request runs in the background after
 // SendWebRequest (file:// URLs read the file); DownloadHandlerFile writes a successful body to its file.
+// Abort, or Dispose, stops a running request: nothing more is written.
 namespace UnityEngine.Networking
 {
     public class DownloadHandlerFile
@@ -31,5 +32,8 @@ namespace UnityEngine.Networking
         public string error => isDone ? m_job.error : null;
         public bool isNetworkError => isDone && m_job.networkError;
         public bool isHttpError => isDone && m_job.httpError;
+
+        public void Abort() { m_job?.Abort(); }
+        public void Dispose() { Abort(); }
     }
 }

@@ -28,6 +28,7 @@ namespace UnityEngine.Networking
         volatile bool m_done;
         long m_received, m_total = -1;
         Task m_task;
+        readonly CancellationTokenSource m_abort = new CancellationTokenSource();
 
         public byte[] body;            // the response body (also on HTTP errors)
         public string error;           // null when fine
@@ -42,10 +43,13 @@ namespace UnityEngine.Networking
             m_task = Task.Run(async () =>
             {
                 try { await Run(url, method, upload, contentType); }
-                catch (Exception e) { networkError = true; error = Describe(e); }
+                catch (Exception e) { networkError = true; error = m_abort.IsCancellationRequested ? "Request aborted" : Describe(e); }
                 finally { m_done = true; }
             });
         }
+
+        /// <summary>Stops the transfer (UnityWebRequest.Abort): it ends as a network error and saves nothing.</summary>
+        public void Abort() => m_abort.Cancel();
 
         static string Describe(Exception e)
         {
@@ -72,7 +76,7 @@ namespace UnityEngine.Networking
                 request.Content = new ByteArrayContent(upload);
                 request.Content.Headers.ContentType = MediaTypeHeaderValue.Parse(contentType);
             }
-            using HttpResponseMessage response = await WebTransfers.Client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead);
+            using HttpResponseMessage response = await WebTransfers.Client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, m_abort.Token);
             long responseCode = (long)response.StatusCode;
             m_total = response.Content.Headers.ContentLength ?? -1;
             var ms = new MemoryStream();
@@ -80,7 +84,7 @@ namespace UnityEngine.Networking
             {
                 var buf = new byte[16384];
                 int n;
-                while ((n = await s.ReadAsync(buf, 0, buf.Length)) > 0) { ms.Write(buf, 0, n); Interlocked.Add(ref m_received, n); }
+                while ((n = await s.ReadAsync(buf, 0, buf.Length, m_abort.Token)) > 0) { ms.Write(buf, 0, n); Interlocked.Add(ref m_received, n); }
             }
             body = ms.ToArray();
             if (responseCode >= 400) { httpError = true; error = "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase; }
@@ -89,7 +93,7 @@ namespace UnityEngine.Networking
 
         void Save()
         {
-            if (savePath == null) return;
+            if (savePath == null || m_abort.IsCancellationRequested) return;
             string dir = Path.GetDirectoryName(savePath);
             if (!string.IsNullOrEmpty(dir)) Directory.CreateDirectory(dir);
             File.WriteAllBytes(savePath, body);
