@@ -184,10 +184,7 @@ public class ConvoyTests : GameTest
     [Fact]
     public void SongsNeedTheNetToDownloadAndTheBuiltInSongClearsTheChoice()
     {
-        OpenConvoy();
-        Common.buyItem("song1");
-        convoy.onBuySongClick();
-        Engine.Run(0.5f);
+        OpenSongs();
         Assert.Equal(new[] { 2, 1 }, Rows.Select(r => r.state));
         Application.internetReachability = NetworkReachability.NotReachable;
         Rows[1].playTestSong();
