@@ -1479,8 +1479,9 @@ public class Common
             _finalVote = UnityEngine.Random.Range(78f, 80f);
         }
 
-        // The other parties' total moves opposite to the variance and is clamped to [0, 100]. This
-        // total only scales their split of the remainder.
+        // The other parties' total moves opposite to the variance and is clamped to [0, 100]; at 0
+        // they get no share. Each splits the remainder by its part of their true total.
+        float _otherTotal = _other;
         _other -= _varians;
         if(_other > 100f) {
             _other = 100f;
@@ -1503,7 +1504,7 @@ public class Common
             else 
             {
                 if(_other > 0f) {
-                    float _vote = (100f - _finalVote) * ((float) turkiye[_cityName]["oranlar"][Data.parties.list[i]["name"].str].list[0].f / _other);
+                    float _vote = (100f - _finalVote) * ((float) turkiye[_cityName]["oranlar"][Data.parties.list[i]["name"].str].list[0].f / _otherTotal);
                     _ankaraVotes.Add(_vote);
                     if(_vote > _maxVote) {
                         _maxVote = _vote;

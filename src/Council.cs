@@ -174,7 +174,7 @@ public class Council : MonoBehaviour
 
     IEnumerator throwShoeGenerator()
     {
-        yield return new WaitForSeconds(Random.Range(levelData["shoeTimeMin"].f, levelData["shoeTimeMin"].f));
+        yield return new WaitForSeconds(Random.Range(levelData["shoeTimeMin"].f, levelData["shoeTimeMax"].f));
         throwShoe();
         throwShoeCoroutine = StartCoroutine(throwShoeGenerator());
     }

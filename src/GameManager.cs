@@ -390,19 +390,19 @@ public class GameManager : MonoBehaviour
 
     void backFromPause()
     {
-        // The countdown tweens, like the pause dialog's, ignore the time scale (the project's DOTween
-        // setting), so they run while it is zero and the last callback sets it back to 1.
+        // The countdown tweens, like the pause dialog's, ignore the time scale (SetUpdate(true)), so
+        // they run while it is zero and the last callback sets it back to 1.
         Time.timeScale = 0;
         countDownText.text = "3";
         countDownText.gameObject.SetActive(true);
         countDownText.transform.localScale = Vector3.one;
-        countDownText.transform.DOScale(1.3f, 1f).OnComplete(()=> {
+        countDownText.transform.DOScale(1.3f, 1f).SetUpdate(true).OnComplete(()=> {
             countDownText.text = "2";
             countDownText.transform.localScale = Vector3.one;
-            countDownText.transform.DOScale(1.3f, 1f).OnComplete(() => {
+            countDownText.transform.DOScale(1.3f, 1f).SetUpdate(true).OnComplete(() => {
                 countDownText.text = "1";
                 countDownText.transform.localScale = Vector3.one;
-                countDownText.transform.DOScale(1.3f, 1f).OnComplete(() => {
+                countDownText.transform.DOScale(1.3f, 1f).SetUpdate(true).OnComplete(() => {
                     countDownText.gameObject.SetActive(false);
                     Time.timeScale = 1;
                     busPlayer.motorSoundFx.playEx();

@@ -89,8 +89,8 @@ public class GameOver : MonoBehaviour
         mTimeScale = Time.timeScale;
         Time.timeScale = 0;
         insideBgr.localScale = Vector3.zero;
-        // Tweens on a time-scale-0 frame rely on DOTween's update mode to keep playing.
-        insideBgr.DOScale(1f, 0.5f).SetEase(Ease.OutBack);
+        // Tweens on a time-scale-0 frame play on because their update ignores the time scale.
+        insideBgr.DOScale(1f, 0.5f).SetEase(Ease.OutBack).SetUpdate(true);
     }
 
 
@@ -127,7 +127,7 @@ public class GameOver : MonoBehaviour
 
     public void hideClass()
     {
-        insideBgr.DOScale(0f, 0.5f).SetEase(Ease.InBack).OnComplete(() => {
+        insideBgr.DOScale(0f, 0.5f).SetEase(Ease.InBack).SetUpdate(true).OnComplete(() => {
             // The time scale is restored before the actions run, so any action that pauses again
             // keeps its own value.
             Time.timeScale = mTimeScale;

@@ -83,7 +83,7 @@ public class MessageDialog : MonoBehaviour
         Time.timeScale = 0f; // dialog is showing, pause game.
 
         insideBgr.localScale = Vector3.zero;
-        insideBgr.DOScale(1, 0.3f).SetEase(Ease.OutBack);
+        insideBgr.DOScale(1, 0.3f).SetEase(Ease.OutBack).SetUpdate(true);
     }
 
     //
@@ -102,7 +102,7 @@ public class MessageDialog : MonoBehaviour
 
     public void hideClass()
     {
-        insideBgr.DOScale(0, 0.3f).SetEase(Ease.InBack).OnComplete(() =>
+        insideBgr.DOScale(0, 0.3f).SetEase(Ease.InBack).SetUpdate(true).OnComplete(() =>
         {
             if (m_instance != null && m_instance != this)
             {
@@ -114,7 +114,7 @@ public class MessageDialog : MonoBehaviour
             }
             else
             {
-                Time.timeScale = mTimeScale; // start playing game
+                Time.timeScale = 1f; // start playing game
             }
 
             if (resultAction != null)

@@ -169,15 +169,17 @@ public class OffersDialog : MonoBehaviour
             {
                 //
                 indicator.parent.gameObject.SetActive(true);
-                DBManager.validateOffer(validateOfferItem.json["validate_link"].str, (_result) =>
+                OfferItem _offerItem = validateOfferItem; // this request's item; a later return asks no second time
+                validateOfferItem = null;
+                DBManager.validateOffer(_offerItem.json["validate_link"].str, (_result) =>
                 {
                     bool _validated = false;
                     if (_result.state && _result.json["validated"].str == "true")
                     {
-                        SecuredPlayerPrefs.SetInt(validateOfferItem.json["offer_tag"].str, 1);
-                        Common.cash += validateOfferItem.butce;
-                        validateOfferItem.state = 1;
-                        validateOfferItem.setState();
+                        SecuredPlayerPrefs.SetInt(_offerItem.json["offer_tag"].str, 1);
+                        Common.cash += _offerItem.butce;
+                        _offerItem.state = 1;
+                        _offerItem.setState();
                         _validated = true;
                     }
                     if (_validated)
@@ -188,7 +190,6 @@ public class OffersDialog : MonoBehaviour
                     {
                         MessageDialog.show(Data.getMsg("OFFER_FAIL"), null, string.Empty, false);
                     }
-                    validateOfferItem = null;
                     indicator.parent.gameObject.SetActive(false);
                 });
             }

@@ -58,7 +58,7 @@ public class SettingsDialog : MonoBehaviour {
         Time.timeScale = 0;
 
         insideBgr.localScale = Vector3.zero;
-        insideBgr.DOScale(1, 0.3f).SetEase(Ease.OutBack);
+        insideBgr.DOScale(1, 0.3f).SetEase(Ease.OutBack).SetUpdate(true);
     }
 
     public void oBackClick() {
@@ -195,9 +195,9 @@ public class SettingsDialog : MonoBehaviour {
 
     public void hideClass() {
         // The time scale is restored in OnComplete, not before the tween. DOTween tweens are
-        // time-scale dependent by default, so this relies on the dialog's tweens being set to
-        // ignore time scale, as the open animation needs too.
-        insideBgr.DOScale(0, 0.3f).SetEase(Ease.InBack).OnComplete(() => {
+        // time-scale dependent by default, so the dialog's tweens are set to ignore time scale
+        // (SetUpdate(true)), as the open animation needs too.
+        insideBgr.DOScale(0, 0.3f).SetEase(Ease.InBack).SetUpdate(true).OnComplete(() => {
             Time.timeScale = mTimeScale;
 
             if (MitingManager.instance != null) {

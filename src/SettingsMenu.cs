@@ -41,7 +41,7 @@ public class SettingsMenu : MonoBehaviour {
         }
 
         insideBgr.localScale = Vector3.zero;
-        insideBgr.DOScale(1, 0.3f).SetEase(Ease.OutBack);
+        insideBgr.DOScale(1, 0.3f).SetEase(Ease.OutBack).SetUpdate(true);
 
         // Only options other than the saved one are dimmed.
         selectedType = Common.controllerType;
@@ -113,7 +113,7 @@ public class SettingsMenu : MonoBehaviour {
     }
 
     public void hideClass() {
-        insideBgr.DOScale(0, 0.3f).SetEase(Ease.InBack).OnComplete(() => {
+        insideBgr.DOScale(0, 0.3f).SetEase(Ease.InBack).SetUpdate(true).OnComplete(() => {
             // The callback receives false when the menu is closed with cancel.
             if(controllerSelectAction != null) {
                 controllerSelectAction(isSelectionConfirmed);

@@ -89,12 +89,18 @@ public class MiniGameTests : GameTest
         return m;
     }
 
-    /// <summary>Plays the TV show: answers each question as soon as it is asked (answer) or never;
-    /// closes the start and ad-break dialogs.</summary>
+    /// <summary>Plays the TV show, loaded as HQ loads it: the start dialog, opened during the load, shows
+    /// and its OK plays the show at time scale 1; answers each question as soon as it is asked (answer)
+    /// or never; closes the ad-break dialog.</summary>
     static TV Show(bool answer)
     {
-        Kit.Open("TVShow", () => BuildTV());
+        Kit.Scenes["TVShow"] = () => BuildTV();
+        SceneTransition.load("TVShow", 3f, true);
+        Assert.True(Kit.RunTo("TVShow"));
         TV tv = TV.instance;
+        Assert.Equal(Vector3.one, Kit.Open<MessageDialog>().insideBgr.localScale);
+        Kit.Answer(true);
+        Assert.Equal(1, Time.timeScale);
         Assert.True(Engine.RunUntil(() =>
         {
             if (Kit.Open<MessageDialog>() != null && tv.gameEndState && !tv.finishPanel.activeSelf) Kit.Answer(true);

@@ -103,6 +103,7 @@ public class StoreTests : GameTest
         dialog.onBuyClick();
         Assert.True(Asked());
         Assert.Equal(Kit.Msg("REMOVE_ADS_SUCCEED"), Kit.Shown());
+        Kit.Answer();
         Engine.Run(0.5f);
         Assert.True(AdManager.removeAdsPurchased);
         Assert.True(closed);

@@ -34,7 +34,7 @@ namespace DG.Tweening
         internal float duration, delay, elapsed;
         internal int loops = 1;
         internal LoopType loopType;
-        internal bool speedBased, started, active = true;
+        internal bool speedBased, independentUpdate, started, active = true;
         internal TweenCallback onStart, onUpdate, onComplete, onKill;
 
         internal abstract void Begin();          // reads the start value (speed-based: turns speed into duration)
@@ -52,8 +52,7 @@ namespace DG.Tweening
             Call(onKill);
         }
 
-        // dt is unscaled time: Time.timeScale does not slow a tween (the project's DOTween setting; its
-        // dialogs pause the game with timeScale 0 and still animate, see SettingsDialog.hideClass).
+        // dt is scaled time (Time.timeScale slows or stops the tween), or unscaled time after SetUpdate(true).
         internal void Step(float dt)
         {
             if (!active) return;
@@ -141,7 +140,7 @@ namespace DG.Tweening
             // Tweens made during this step begin on the next one.
             foreach (Tween t in tweens.ToArray())
             {
-                try { t.Step(unscaledDt); }
+                try { t.Step(t.independentUpdate ? unscaledDt : dt); }
                 catch (Exception e) { Debug.LogError("DOTween: a tween failed and was killed: " + e); t.Kill(); }
             }
         }
