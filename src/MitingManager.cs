@@ -272,21 +272,21 @@ public class MitingManager : MonoBehaviour
     {
         if (promterItemRoot.childCount > 0)
         {
-            PromterItem pbt = null;
+            PromterItem uncheckedItem = null;
             for (int i = 0; i < promterItemRoot.childCount; i++)
             {
                 PromterItem item = promterItemRoot.GetChild(i).GetComponent<PromterItem>();
 
                 if (item.isChecked == false)
                 {
-                    pbt = item;
+                    uncheckedItem = item;
                     break;
                 }
             }
 
             for (int i = 0; i < promterButtonRoot.childCount; i++)
             {
-                if (pbt != null && pbt.itemId == promterButtonRoot.GetChild(i).GetComponent<PromterButton>().itemId)
+                if (uncheckedItem != null && uncheckedItem.itemId == promterButtonRoot.GetChild(i).GetComponent<PromterButton>().itemId)
                 {
                     promterButtonRoot.GetChild(i).GetComponent<PromterButton>().onClick();
                     Common.cash -= hintCost;
@@ -479,7 +479,7 @@ public class MitingManager : MonoBehaviour
                     Sounds.musicState = musicStateCache;
                 }
   
-                if (Common.selectedGameMode == -1)
+                if (Common.selectedGameMode == GameMode.TEST)
                 {
                     YetiAnalytics.sendEvent("miting", "success", "practice", health, totalItemCount, trueItemCount);
                     resultCityNameText.text = "DENEME";
@@ -492,7 +492,7 @@ public class MitingManager : MonoBehaviour
 
                 Camera.main.transform.DOScale(1.01f, 3f).OnComplete(() =>
                 {
-                    if (Common.selectedGameMode == -1)
+                    if (Common.selectedGameMode == GameMode.TEST)
                     {
                         MessageDialog.show(Data.getMsg("CONGRATS_MITING_PRACTICE"), _result =>
                         {
@@ -573,8 +573,8 @@ public class MitingManager : MonoBehaviour
     void setMitingValues()
     {
         YetiAnalytics.sendEvent("inter", "congrats");
-        float temp = health / 100;
-        if (temp >= 1)
+        float ratio = health / 100;
+        if (ratio >= 1)
         {
             ScoreUtils.addData("mitingPerfect", Common.selectedLevel + 1);
         }
@@ -590,7 +590,7 @@ public class MitingManager : MonoBehaviour
 
         // Health 50 adds no rally votes, 100 adds the full configured amount and 0 removes it,
         // plus a fixed amount per guard; for health 75 and vote 10 that is 5.
-        Common.addVotes(((temp * 100f - 50f) * Data.json["defaults"]["miting"]["vote"].f / 50f) + (float)Common.guards * Data.json["defaults"]["guard"]["vote"].f, Common.currentCity, oppositeRange);
+        Common.addVotes(((ratio * 100f - 50f) * Data.json["defaults"]["miting"]["vote"].f / 50f) + (float)Common.guards * Data.json["defaults"]["guard"]["vote"].f, Common.currentCity, oppositeRange);
         Common.setPropertyForCity(Common.currentCity, "miting");
     }
 

@@ -22,24 +22,24 @@ public class PromterButton : MonoBehaviour
         // costs that item.
         if (MitingManager.instance.promterItemRoot.childCount > 0)
         {
-            PromterItem pbt = null;
+            PromterItem uncheckedItem = null;
             for (int i = 0; i < MitingManager.instance.promterItemRoot.childCount; i++)
             {
                 PromterItem item = MitingManager.instance.promterItemRoot.GetChild(i).GetComponent<PromterItem>();
 
                 if (item.isChecked == false)
                 {
-                    pbt = item;
-                    pbt.isChecked = true;
+                    uncheckedItem = item;
+                    uncheckedItem.isChecked = true;
                     break;
                 }
             }
 
-            if (pbt !=null && pbt.itemId == itemId)
+            if (uncheckedItem !=null && uncheckedItem.itemId == itemId)
             {
                 MitingManager.instance.trueItemCount++;
                 MitingManager.instance.trueAnswerSound.playEx();
-                pbt.imageIcon.color = Color.green;
+                uncheckedItem.imageIcon.color = Color.green;
                 StartCoroutine(setSprite(true));
                 // A hit raises both vote share and mood by one unit; a miss lowers only mood.
                 MitingManager.instance.health += MitingManager.instance.itemUnit;
@@ -49,21 +49,21 @@ public class PromterButton : MonoBehaviour
             {
                 MitingManager.instance.falseAnswerSound.playEx();
                 MitingManager.instance.happiness -= MitingManager.instance.itemUnit;
-                Text _pbt = Instantiate<Text>(PromterPointTextPrefab, transform);
+                Text _pointText = Instantiate<Text>(PromterPointTextPrefab, transform);
                 // The points text is moved up two levels and placed first so it draws behind the
                 // other elements there.
-                _pbt.transform.SetParent(transform.parent.parent);
-                _pbt.transform.SetAsFirstSibling();
-                _pbt.text = "%" + MitingManager.instance.itemUnit.ToString("F2");
-                _pbt.DOFade(0f, 1f).SetDelay(0.5f);
-                _pbt.rectTransform.DOAnchorPosY(300f, 2f).OnComplete(() =>
+                _pointText.transform.SetParent(transform.parent.parent);
+                _pointText.transform.SetAsFirstSibling();
+                _pointText.text = "%" + MitingManager.instance.itemUnit.ToString("F2");
+                _pointText.DOFade(0f, 1f).SetDelay(0.5f);
+                _pointText.rectTransform.DOAnchorPosY(300f, 2f).OnComplete(() =>
                 {
-                    Destroy(_pbt.gameObject);
+                    Destroy(_pointText.gameObject);
                 });
 
-                if (pbt != null)
+                if (uncheckedItem != null)
                 {
-                    pbt.imageIcon.color = Color.red;
+                    uncheckedItem.imageIcon.color = Color.red;
                 }
                 
                 StartCoroutine(setSprite(false));

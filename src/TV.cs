@@ -181,10 +181,10 @@ public class TV : MonoBehaviour
             {
                 for (int j = 0; j < jurnalNodes [i].childCount; j++)
                 {
-                    TVitem tmpTvitem = jurnalNodes [i].GetChild (j).GetComponent<TVitem> ();
-                    if (tmpTvitem != null)
+                    TVitem pendingItem = jurnalNodes [i].GetChild (j).GetComponent<TVitem> ();
+                    if (pendingItem != null)
                     {
-                        Destroy (tmpTvitem.gameObject);
+                        Destroy (pendingItem.gameObject);
                     }
                 }
             }
@@ -237,7 +237,7 @@ public class TV : MonoBehaviour
                 if (jurnalNodes [randomJurnal].childCount < 2)
                 {
                     jurnalAnimator [randomJurnal].SetTrigger ("action");
-                    TVitem tvitem = Instantiate (tvItemPrefab, jurnalNodes [randomJurnal]) as TVitem;
+                    TVitem tvitem = Instantiate (tvItemPrefab, jurnalNodes [randomJurnal]);
                     int selectedQuestionId = Random.Range (0, selectedSprites.Count);
                     tvitem.insideSprite.sprite = selectedSprites [selectedQuestionId];
                     tvitem.init (randomJurnal, new Vector3 (0, 1.5f, 0), selectedQuestionId);
@@ -257,7 +257,7 @@ public class TV : MonoBehaviour
         mainCamera.transform.DOMove (resultCameraTransform.position, 5).OnComplete (() =>
         {
             // Mode -1 is practice: no votes or day change, and it returns to mode selection.
-            if (Common.selectedGameMode == -1)
+            if (Common.selectedGameMode == GameMode.TEST)
             {
                 MessageDialog.show (Data.getMsg ("CONGRATS_TVSHOW_PRACTICE"), (_result) =>
                 {
@@ -369,7 +369,7 @@ public class TV : MonoBehaviour
     public void fallItemToLeader (int _answerId)
     {
         health -= Data.json ["tvShow"] ["itemVoteDec"].f;
-        TVitem tvitem = Instantiate (tvItemPrefab, leaderTransform) as TVitem;
+        TVitem tvitem = Instantiate (tvItemPrefab, leaderTransform);
         allItems.Remove (tvitem);
         tvitem.insideSprite.sprite = selectedSprites [_answerId];
         tvitem.init (new Vector3 (0, 5, 0));

@@ -26,16 +26,16 @@ public class TVitem : MonoBehaviour {
         startPosition = _position;
         m_Camera = Camera.main;
         transform.localPosition = _position;
-        // Total lifetime; the fades start at 3 s and last speed-3 = 0.5 s, so expiry lands at 3.5
+        // Total lifetime; the fades start at 3 s and last lifetime-3 = 0.5 s, so expiry lands at 3.5
         // s.
-        float speed = 3.5f;
+        float lifetime = 3.5f;
         transform.localScale = Vector3.zero;
         transform.DOScale(0.5f, 0.2f);
-        mainTween = transform.DOMoveY(4f, speed).SetEase(Ease.Linear);
-        fadeTween = insideSprite.DOFade(0f, speed-3f).SetDelay(3f);
+        mainTween = transform.DOMoveY(4f, lifetime).SetEase(Ease.Linear);
+        fadeTween = insideSprite.DOFade(0f, lifetime-3f).SetDelay(3f);
         // Only the background fade carries the expiry callbacks; the inside fade just runs
         // alongside it.
-        bgrFadeTween = bgrSprite.DOFade(0f, speed-3f).SetDelay(3f).OnStart(() => {
+        bgrFadeTween = bgrSprite.DOFade(0f, lifetime-3f).SetDelay(3f).OnStart(() => {
             TV.instance.health -= 5;
             // A negative id marks the item as expired; the completion callback negates it back
             // before passing it on.
