@@ -33,7 +33,7 @@ public class MessageDialog : MonoBehaviour
     {
         if (m_instance == null)
         {
-            MessageDialog _msg = Instantiate(PrefabsCache.instance.messageDialogPrefab, GameObject.Find("Canvas").transform) as MessageDialog;
+            MessageDialog _msg = Instantiate(PrefabsCache.instance.messageDialogPrefab, GameObject.Find("Canvas").transform);
             _msg.name = "MessageDialog";
             m_instance = _msg; // save us:
         }

@@ -19,7 +19,7 @@ public class NewsPaperDialog : MonoBehaviour
     {
         if (m_instance == null)
         {
-            NewsPaperDialog _npd = Instantiate(PrefabsCache.instance.newsPaperDialogPrefab, GameObject.Find("Canvas").transform) as NewsPaperDialog;
+            NewsPaperDialog _npd = Instantiate(PrefabsCache.instance.newsPaperDialogPrefab, GameObject.Find("Canvas").transform);
             _npd.name = "NewsPaperDialog";
             m_instance = _npd; // save us:
         }

@@ -206,7 +206,7 @@ public class PartyCreator : MonoBehaviour
         { // colors 
             for (int i = 0; i < Data.json["partyCreator"]["colors"].Count; i++)
             {
-                PartyCreatorItem _pci = Instantiate(partyCreatorItemPrefab, contents) as PartyCreatorItem;
+                PartyCreatorItem _pci = Instantiate(partyCreatorItemPrefab, contents);
                 _pci.id = i;
                 _pci.owner = this;
                 _pci.type = _selectedTab;
@@ -219,7 +219,7 @@ public class PartyCreator : MonoBehaviour
         {
             for (int i = 0; i < PrefabsCache.instance.partyCreatorIcons.Length; i++)
             {
-                PartyCreatorItem _pci = Instantiate(partyCreatorItemPrefab, contents) as PartyCreatorItem;
+                PartyCreatorItem _pci = Instantiate(partyCreatorItemPrefab, contents);
                 _pci.id = i;
                 _pci.owner = this;
                 _pci.type = _selectedTab;
@@ -233,7 +233,7 @@ public class PartyCreator : MonoBehaviour
         {
             for (int i = 0; i < PrefabsCache.instance.partyCreatorShapes.Length; i++)
             {
-                PartyCreatorItem _pci = Instantiate(partyCreatorItemPrefab, contents) as PartyCreatorItem;
+                PartyCreatorItem _pci = Instantiate(partyCreatorItemPrefab, contents);
                 _pci.id = i;
                 _pci.owner = this;
                 _pci.type = _selectedTab;

@@ -82,15 +82,15 @@ public class PracticeDialog : MonoBehaviour
 		insideBgr.DOScale(1f, 0.3f).SetEase(Ease.OutBack);
     }
 
-    public void onDifficultyClick(int _gameId)
+    public void onDifficultyClick(int _difficulty)
     {
-        difficulty = _gameId;
+        difficulty = _difficulty;
     }
 
     public void onGameSelectClick(string _scene)
 	{
 		// -1 marks practice rather than one of the campaign modes 0 to 3.
-		Common.selectedGameMode = -1;
+		Common.selectedGameMode = GameMode.TEST;
         Common.selectedLevel = difficulty;
         
 		SceneTransition.load(_scene, 3f);

@@ -133,43 +133,43 @@ public class Result2023Dialog : MonoBehaviour
             // runs 0 to 100.
             DOTween.To(()=> health, x=> health = x, 100, 30).OnUpdate(delegate {
 
-                var _votesToPartyPercentage2 = new List<float>();
+                var _blendedVotes = new List<float>();
 
                 for (var i = 0; i < allPartySurveyVotes.Count; i++)
                 {
-                    _votesToPartyPercentage2.Add(allPartySurveyVotes[i] + (allPartyVotes[i] - allPartySurveyVotes[i]) * (health / 100));
+                    _blendedVotes.Add(allPartySurveyVotes[i] + (allPartyVotes[i] - allPartySurveyVotes[i]) * (health / 100));
                 }
 
-                var _votesLeakList2 = new List<int>();
+                var _rankedPartyIds = new List<int>();
 
                 // Selection sort by descending votes; ties keep the lower index first, and the
                 // list ends as a full ranking of party ids.
-                while (_votesLeakList2.Count != _votesToPartyPercentage2.Count)
+                while (_rankedPartyIds.Count != _blendedVotes.Count)
                 {
                     var _max = -1f;
                     var _maxIndex = 0;
-                    for (var i = 0; i < _votesToPartyPercentage2.Count; i++)
+                    for (var i = 0; i < _blendedVotes.Count; i++)
                     {
-                        if (_votesToPartyPercentage2[i] > _max && !_votesLeakList2.Contains(i))
+                        if (_blendedVotes[i] > _max && !_rankedPartyIds.Contains(i))
                         {
-                            _max = _votesToPartyPercentage2[i];
+                            _max = _blendedVotes[i];
                             _maxIndex = i;
                         }
                     }
 
-                    _votesLeakList2.Add(_maxIndex);
+                    _rankedPartyIds.Add(_maxIndex);
                 }
 
                 // The current leader; its final value when the tween ends becomes the ruling
                 // party.
-                winnerPartyId = _votesLeakList2[0];
+                winnerPartyId = _rankedPartyIds[0];
 
                 for (var i = 0; i < Data.parties.Count; i++)
                 {
-                    partyStats[i].logoImage.sprite = PrefabsCache.instance.partyLogoSprites[_votesLeakList2[i]];
-                    partyStats[i].setColor(Helpers.HexToColor(Data.parties.list[_votesLeakList2[i]]["color"].str));
+                    partyStats[i].logoImage.sprite = PrefabsCache.instance.partyLogoSprites[_rankedPartyIds[i]];
+                    partyStats[i].setColor(Helpers.HexToColor(Data.parties.list[_rankedPartyIds[i]]["color"].str));
                     // Divides by population so rows show a share of all voters.
-                    partyStats[i].percentage = _votesToPartyPercentage2[_votesLeakList2[i]] / _totalNufus;
+                    partyStats[i].percentage = _blendedVotes[_rankedPartyIds[i]] / _totalNufus;
                 }
 
             }).OnComplete(delegate {

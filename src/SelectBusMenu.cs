@@ -75,8 +75,7 @@ public class SelectBusMenu : MonoBehaviour
 
         foreach (Touch touch in Input.touches)
         {
-            int fingerID = touch.fingerId;
-            if (EventSystem.current.IsPointerOverGameObject(fingerID))
+            if (EventSystem.current.IsPointerOverGameObject(touch.fingerId))
             {
                 return;
             }

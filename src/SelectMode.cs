@@ -22,7 +22,7 @@ public class SelectMode : MonoBehaviour {
 
         // Mode -1 is the "no mode" value used when a mini-game is launched outside a campaign; the
         // carousel needs a real page, so it falls back to the first one.
-        if (Common.selectedGameMode == -1) {
+        if (Common.selectedGameMode == GameMode.TEST) {
             Common.selectedGameMode = 0;
         }
 

@@ -88,7 +88,7 @@ public class SettingsDialog : MonoBehaviour {
                     YetiAnalytics.sendEvent("race", "cancel", string.Empty, GameManager.instance.sandik, GameManager.instance.health, GameManager.instance.mitingTime, 0);
                     // Mode -1 means the run started outside a campaign, so exiting goes back to
                     // mode selection with no penalty.
-                    if (Common.selectedGameMode == -1) {
+                    if (Common.selectedGameMode == GameMode.TEST) {
                         backToMain("SelectMode");
                     }
                     else if(Common.selectedGameMode == 2) {
@@ -108,7 +108,7 @@ public class SettingsDialog : MonoBehaviour {
             MessageDialog.show(Data.getMsg("EXIT_MITING_MESSAGE"), delegate (bool _result) {
                 if (_result) {
                     YetiAnalytics.sendEvent("miting", "cancel", string.Empty, MitingManager.instance.health, MitingManager.instance.totalItemCount, MitingManager.instance.trueItemCount, 0);
-                    if (Common.selectedGameMode == -1) {
+                    if (Common.selectedGameMode == GameMode.TEST) {
                         backToMain("SelectMode");
                     }
                     else if (Common.selectedGameMode == 3) {
@@ -132,7 +132,7 @@ public class SettingsDialog : MonoBehaviour {
             MessageDialog.show(Data.getMsg("EXIT_TVSHOW_MESSAGE"), delegate (bool _result) {
                 if (_result) {
                     YetiAnalytics.sendEvent("TV", "cancel", string.Empty, TV.instance.health, TV.instance.showTime, TV.instance.adShown ? 1 : 0, 0);
-                    if (Common.selectedGameMode == -1) {
+                    if (Common.selectedGameMode == GameMode.TEST) {
                         backToMain("SelectMode");
                     }
                     else {
@@ -151,7 +151,7 @@ public class SettingsDialog : MonoBehaviour {
             MessageDialog.show(Data.getMsg("EXIT_BOARD"), delegate (bool _result) {
                 if (_result) {
                     YetiAnalytics.sendEvent("Board", "cancel", string.Empty, Board.instance.health, Board.instance.showTime, 0, 0);
-                    if (Common.selectedGameMode == -1) {
+                    if (Common.selectedGameMode == GameMode.TEST) {
                         backToMain("SelectMode");
                     }
                     else {
@@ -169,7 +169,7 @@ public class SettingsDialog : MonoBehaviour {
             MessageDialog.show(Data.getMsg("EXIT_COUNCIL"), delegate (bool _result) {
                 if (_result) {
                     YetiAnalytics.sendEvent("Council", "cancel", string.Empty, Council.instance.health, 0, 0, 0);
-                    if (Common.selectedGameMode == -1) {
+                    if (Common.selectedGameMode == GameMode.TEST) {
                         backToMain("SelectMode");
                     }
                     else {
