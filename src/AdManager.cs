@@ -397,13 +397,13 @@ public class AdManager : MonoBehaviour
     /// </summary>
     private void ShowInterstitialClass()
     {
-        bool tmpResult = false;
+        bool interstitialShown = false;
         if (interstitial!=null && interstitial.IsLoaded())
         {
-            tmpResult = true;
+            interstitialShown = true;
             interstitial.Show();
         }
-        if (!tmpResult)
+        if (!interstitialShown)
         {
             if (Advertisement.IsReady("video"))
             {

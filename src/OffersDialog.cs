@@ -33,9 +33,9 @@ public class OffersDialog : MonoBehaviour
     {
         if (m_instance == null)
         {
-            OffersDialog _msg = Instantiate(PrefabsCache.instance.offersDialogPrefab, GameObject.Find("Canvas").transform) as OffersDialog;
-            _msg.name = "OffersDialog";
-            m_instance = _msg; // save us:
+            OffersDialog _dialog = Instantiate(PrefabsCache.instance.offersDialogPrefab, GameObject.Find("Canvas").transform);
+            _dialog.name = "OffersDialog";
+            m_instance = _dialog; // save us:
         }
         return m_instance;
     }
@@ -92,7 +92,7 @@ public class OffersDialog : MonoBehaviour
                 for (int i = 0; i < _result.json["offers"].Count; i++)
                 {
                     JSONObject _offer = _result.json["offers"].list[i];
-                    OfferItem _offerItem = Instantiate(offerItemPrefab, contentsRoot) as OfferItem;
+                    OfferItem _offerItem = Instantiate(offerItemPrefab, contentsRoot);
                     _offerItem.init(_offer, this);
                 }
 

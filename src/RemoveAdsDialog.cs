@@ -21,9 +21,9 @@ public class RemoveAdsDialog : MonoBehaviour
 	{
 		if (m_instance == null)
 		{
-			RemoveAdsDialog g = Instantiate(PrefabsCache.instance.removeAdsDialogPrefab, GameObject.Find("Canvas").transform);
-			g.name = "RemoveAdsDialog";
-			m_instance = g;
+			RemoveAdsDialog dialog = Instantiate(PrefabsCache.instance.removeAdsDialogPrefab, GameObject.Find("Canvas").transform);
+			dialog.name = "RemoveAdsDialog";
+			m_instance = dialog;
 		}
 
 		return m_instance;

@@ -26,9 +26,9 @@ public class SceneTransition : MonoBehaviour {
 	private static SceneTransition getInstance(){
 		if (m_instance == null){
 			
-			SceneTransition go = Instantiate (PrefabsCache.instance.sceneTransitionPrefab);
-			go.name = "SceneTransition";
-			m_instance = go as SceneTransition;
+			SceneTransition transition = Instantiate (PrefabsCache.instance.sceneTransitionPrefab);
+			transition.name = "SceneTransition";
+			m_instance = transition;
 			DontDestroyOnLoad (m_instance);
 		}
 		return m_instance;
