@@ -73,7 +73,7 @@ public class Convoy : MonoBehaviour
             {
                 // A missing resource gives null, which is still added so that indices stay aligned
                 // with the data's skin order.
-                Texture2D tex = (Texture2D)Resources.Load("bus_skins/" + Data.parties.list[Common.selectedBus]["skins"].list[i].str, typeof(Texture2D)) as Texture2D;
+                Texture2D tex = (Texture2D)Resources.Load("bus_skins/" + Data.parties.list[Common.selectedBus]["skins"].list[i].str, typeof(Texture2D));
                 allskins.Add(tex);
             }
         }

@@ -297,7 +297,7 @@ public class GameManager : MonoBehaviour
     void generateCars()
     {
         // -1 marks the rival slot as already used until challangeEnd sets a new row count.
-        if (rivalCarCounter != -1 && rivalCarCounter != -1 && carCounter > rivalCarCounter && rivalCount > 0)
+        if (rivalCarCounter != -1 && carCounter > rivalCarCounter && rivalCount > 0)
         {
             rivalCarCounter = -1;
             rivalCount--;
@@ -458,7 +458,7 @@ public class GameManager : MonoBehaviour
         tabela.transform.position += new Vector3(0, 0, busPlayer.transform.position.z-2);
 
         // Mode -1 is practice mode: the sign shows fixed text and no race result is applied.
-        if (Common.selectedGameMode == -1)
+        if (Common.selectedGameMode == GameMode.TEST)
         {
             tabela.insideText.text = "DENEME";
         }
@@ -472,7 +472,7 @@ public class GameManager : MonoBehaviour
             busPlayer.cam.transform.DOScale(1.01f, 3).OnComplete(() => {
                 // Done!
 
-                if (Common.selectedGameMode == -1)
+                if (Common.selectedGameMode == GameMode.TEST)
                 {
                     MessageDialog.show(Data.getMsg("CONGRATS_YOU_CAME_TO_CITY_PRACTICE_MODE"), new MessageDialog.ResultAction((bool _result) => {
                         YetiAnalytics.sendEvent("race", "success", string.Empty, sandik, health, mitingTime);
@@ -497,14 +497,14 @@ public class GameManager : MonoBehaviour
                 else
                 {
                     string title = string.Empty;
-                    bool getKmseca = true;
+                    bool hasRevive = true;
                     bool _skipMitingMode = true;
                     // With no rewarded ad ready, or after a retry, the dialog has no revive
                     // button, so only the map and rally remain.
                     if (!AdManager.isRewardedReady() || GameOver.hasRevived)
                     {
                         title = goingToCityName + " " + Data.getMsg("CONGRATS_YOU_CAME_TO_CITY_CANT_RETRY");
-                        getKmseca = false;
+                        hasRevive = false;
                     }
                     else if (sandik > 50)
                     {
@@ -577,7 +577,7 @@ public class GameManager : MonoBehaviour
                             }), "UYARI",false,false);
                         }
 
-                    }),title,"TEBRİKLER",!_skipMitingMode ? Data.getMsg("WATCH_VIDEO_AND_RETRY") : "%"+sandik.ToString("F1")+" "+Data.getMsg("WATCH_VIDEO_AND_SKIP_MITING"),getKmseca);
+                    }),title,"TEBRİKLER",!_skipMitingMode ? Data.getMsg("WATCH_VIDEO_AND_RETRY") : "%"+sandik.ToString("F1")+" "+Data.getMsg("WATCH_VIDEO_AND_SKIP_MITING"),hasRevive);
 
                 }
 
@@ -589,11 +589,11 @@ public class GameManager : MonoBehaviour
     {
         Common.currentCity = goingToCityName;
         Map.mitingDone = false;
-        float skipVotePercentage = 80;
-        if (Common.hasPropertyForCity(Common.currentCity, "roadTrip")) skipVotePercentage = 70;
+        float maxVotes = 80;
+        if (Common.hasPropertyForCity(Common.currentCity, "roadTrip")) maxVotes = 70;
         // At 75 percent, (75-50)/50 gives half the roadTrip vote; below 50 percent the votes come
         // out negative.
-        Common.addVotes((sandik - 50) * Data.json["defaults"]["roadTrip"]["vote"].f / 50, Common.currentCity, skipVotePercentage);
+        Common.addVotes((sandik - 50) * Data.json["defaults"]["roadTrip"]["vote"].f / 50, Common.currentCity, maxVotes);
         Common.setPropertyForCity(Common.currentCity, "roadTrip");
         if (sandik>=100)
         {

@@ -110,8 +110,8 @@ public class Sounds : MonoBehaviour {
             SecuredPlayerPrefs.SetInt("soundFXOn", value == false ? 0 : 1);
             // Only sources that exist at the moment of setting are changed. Sources created later
             // keep their own volume.
-            AudioSource[] aall = (AudioSource[])UnityEngine.Object.FindObjectsOfType(typeof(AudioSource));
-            foreach(AudioSource aS in aall) {
+            AudioSource[] allSources = (AudioSource[])UnityEngine.Object.FindObjectsOfType(typeof(AudioSource));
+            foreach(AudioSource aS in allSources) {
                 // Sources are matched by GameObject name, and "music" is left to musicState.
                 if(aS.name == music) {
                     continue;
@@ -126,8 +126,8 @@ public class Sounds : MonoBehaviour {
     /// </summary>
     public static void pauseAllFx(bool _state, bool excludeMusic = true) {
         string music = "music";
-        AudioSource[] aall = (AudioSource[])UnityEngine.Object.FindObjectsOfType(typeof(AudioSource));
-        foreach(AudioSource aS in aall) {
+        AudioSource[] allSources = (AudioSource[])UnityEngine.Object.FindObjectsOfType(typeof(AudioSource));
+        foreach(AudioSource aS in allSources) {
             if(excludeMusic && aS.name == music) {
                 continue;
             }
