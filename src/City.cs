@@ -14,8 +14,8 @@ public class City : MonoBehaviour
 	{
 		MainCam=Camera.main;
 		cityText.text=selectedCity;
-		flagMaterial.mainTexture=PrefabsCache.instance.partyFlags[(int)Common.selectedBus];
-		tabelaMat.SetColor("_Color",Helpers.HexToColor(Data.parties.list[(int)Common.selectedBus]["color"].str));
+		flagMaterial.mainTexture=PrefabsCache.instance.partyFlags[Common.selectedBus];
+		tabelaMat.SetColor("_Color",Helpers.HexToColor(Data.parties.list[Common.selectedBus]["color"].str));
 		Common.setTexts();
 		
 		mapBgrLayerMask = LayerMask.GetMask("mapBgr");
@@ -30,14 +30,14 @@ public class City : MonoBehaviour
 			{
 				// Empty plots get a build button; the 1 passed to init comes back to onSlotClicked
 				// as the normal size.
-				FloorButton btn=Object.Instantiate(floorButtonPrefab,slots[i]) as FloorButton;
+				FloorButton btn=Object.Instantiate(floorButtonPrefab,slots[i]);
 				btn.init("BİNA\nYAP",1,onSlotClicked);
 			}
 			else
 			{
 				// prefabId indexes buildingPrefabs, so saved data must stay in step with the order
 				// of that array.
-				GameObject go=Instantiate(buildingPrefabs[bData["prefabId"].i],slots[i]) as GameObject;
+				GameObject go=Instantiate(buildingPrefabs[bData["prefabId"].i],slots[i]);
                 go.name = bData["building"].str;
 				slots[i].GetComponent<MeshRenderer>().material=buildingBaseMaterial;
 				addBuildingDescText(Data.json["defaults"][bData["building"].str]["title"].str,go,0.183f);
@@ -51,12 +51,12 @@ public class City : MonoBehaviour
 			JSONObject bData=Common.getBuildingForCity(selectedCity,slotsBig[i].name);
 			if(bData==null)
 			{
-				FloorButton btn=Object.Instantiate(floorButtonPrefab,slotsBig[i]) as FloorButton;
+				FloorButton btn=Object.Instantiate(floorButtonPrefab,slotsBig[i]);
 				btn.init("BİNA\nYAP",2,onSlotClicked);
 			}
 			else
 			{
-				GameObject go=Instantiate(bigBuildingPrefabs[bData["prefabId"].i],slotsBig[i]) as GameObject;
+				GameObject go=Instantiate(bigBuildingPrefabs[bData["prefabId"].i],slotsBig[i]);
                 go.name = bData["building"].str;
 				slotsBig[i].GetComponent<MeshRenderer>().material=buildingBaseMaterial;
 				addBuildingDescText(Data.json["defaults"][bData["building"].str]["title"].str,go,0.163f);
@@ -73,7 +73,7 @@ public class City : MonoBehaviour
 	/// </summary>
 	void addBuildingDescText(string _title,GameObject _go,float _posX)
 	{
-        BuildingDescText btxt = (BuildingDescText)Object.Instantiate(buildingDescTextPrefab, mapRoot);
+        BuildingDescText btxt = Object.Instantiate(buildingDescTextPrefab, mapRoot);
 		btxt.init(_title);
 		// Parenting after init leaves the local y from the prefab untouched and sets only x or z
 		// below.
@@ -107,8 +107,8 @@ public class City : MonoBehaviour
 					// sits.
 					Destroy(_slot.GetChild(0).gameObject);
 					GameObject newGo;
-					if(_type==1)newGo=Instantiate(buildingPrefabs[_resultJson["prefabId"].i],_slot) as GameObject;
-					else newGo=Instantiate(bigBuildingPrefabs[_resultJson["prefabId"].i],_slot) as GameObject;
+					if(_type==1)newGo=Instantiate(buildingPrefabs[_resultJson["prefabId"].i],_slot);
+					else newGo=Instantiate(bigBuildingPrefabs[_resultJson["prefabId"].i],_slot);
 					newGo.name = _resultJson["building"].str;
 
                     // The new building starts at local y -1 and springs up to its prefab height;
@@ -152,7 +152,7 @@ public class City : MonoBehaviour
 							// Vote gain comes from the chosen building's "vote" default. No
 							// building is placed and the slot is left as it was.
 							Common.addVotes(Data.json["defaults"][_resultJson["building"].str]["vote"].f,City.selectedCity,80f);
-							NewsPaperDialog.show(Data.parties.list[(int)Common.selectedBus]["name"].str+" GENEL BAŞKANI "+City.selectedCity+" HAKKINDA KONUŞTU",string.Format(Data.getMsg("NEWSPAPER_DETAIL"),Data.parties.list[(int)Common.selectedBus]["name"].str
+							NewsPaperDialog.show(Data.parties.list[Common.selectedBus]["name"].str+" GENEL BAŞKANI "+City.selectedCity+" HAKKINDA KONUŞTU",string.Format(Data.getMsg("NEWSPAPER_DETAIL"),Data.parties.list[Common.selectedBus]["name"].str
 							,City.selectedCity,Data.json["defaults"][_resultJson["building"].str]["title"].str),-1);
 						}
 					}).setTitle("GAZETE HABERİ ÇIKAR");
@@ -245,8 +245,8 @@ public class City : MonoBehaviour
 	            {
 	             	// Zoom speed is 4x the change in finger spread on the ground. The camera z is
 	             	// then clamped between -4 and -2.
-	             	float aValue=(float)((aScaleFactor-prevScaleFactor) *4);
-	             	MainCam.transform.localPosition+=new Vector3(0,0,aValue);
+	             	float zoomDelta=(aScaleFactor-prevScaleFactor) *4;
+	             	MainCam.transform.localPosition+=new Vector3(0,0,zoomDelta);
 	             	if(MainCam.transform.localPosition.z<-4f)MainCam.transform.localPosition=new Vector3(0,0,-4);
 					else if(MainCam.transform.localPosition.z>-2)MainCam.transform.localPosition=new Vector3(0,0,-2);
 				                

@@ -250,7 +250,7 @@ public class Map : MonoBehaviour {
 			float nufus = Common.getCityNufus(tempMapCityGo.name);
 			allVotes += nufus;
 
-			Material mat = (Material)Instantiate(emptyMapMaterial);
+			Material mat = Instantiate(emptyMapMaterial);
 			if (Common.hasVotesForCity(tempMapCityGo.name)) {
 				mat.SetColor("_Color", Helpers.HexToColor(Data.parties.list[ isResultScreen ?  Common.getCityChamp(tempMapCityGo.name) : Common.getCityChampSurvey(tempMapCityGo.name)]["color"].str));
 
@@ -352,7 +352,7 @@ public class Map : MonoBehaviour {
 			partyTotalVotes.Add(0);
 		}
 
-		Material mat = (Material)Instantiate(emptyMapMaterial);
+		Material mat = Instantiate(emptyMapMaterial);
 		if (Common.hasVotesForCity(selectedCityTransform.name)) {
 			mat.SetColor("_Color", Helpers.HexToColor(Data.parties.list[ isResultScreen ?  Common.getCityChamp(selectedCityTransform.name) : Common.getCityChampSurvey(selectedCityTransform.name)]["color"].str));
 		} else {
@@ -795,9 +795,9 @@ public class Map : MonoBehaviour {
 	}
 
 	void findAndSetText(string _text) {
-		GameObject temp = GameObject.Find(_text);
-		if (temp != null && temp.GetComponent<Text>() != null) {
-			temp.GetComponent<Text>().text = Data.json["defaults"][_text]["cost"].i.ToString();
+		GameObject costTextObject = GameObject.Find(_text);
+		if (costTextObject != null && costTextObject.GetComponent<Text>() != null) {
+			costTextObject.GetComponent<Text>().text = Data.json["defaults"][_text]["cost"].i.ToString();
 		}
 	}
 
