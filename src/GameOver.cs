@@ -38,10 +38,10 @@ public class GameOver : MonoBehaviour
     {
         if (m_instance == null)
         {
-            GameOver go = Instantiate(PrefabsCache.instance.gameOverPrefab, GameObject.Find("Canvas").transform);
-            go.name = "GameOver";
+            GameOver dialog = Instantiate(PrefabsCache.instance.gameOverPrefab, GameObject.Find("Canvas").transform);
+            dialog.name = "GameOver";
 
-            m_instance = go;
+            m_instance = dialog;
         }
         return m_instance;
     }

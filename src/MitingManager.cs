@@ -272,21 +272,21 @@ public class MitingManager : MonoBehaviour
     {
         if (promterItemRoot.childCount > 0)
         {
-            PromterItem uncheckedItem = null;
+            PromterItem nextItem = null;
             for (int i = 0; i < promterItemRoot.childCount; i++)
             {
                 PromterItem item = promterItemRoot.GetChild(i).GetComponent<PromterItem>();
 
                 if (item.isChecked == false)
                 {
-                    uncheckedItem = item;
+                    nextItem = item;
                     break;
                 }
             }
 
             for (int i = 0; i < promterButtonRoot.childCount; i++)
             {
-                if (uncheckedItem != null && uncheckedItem.itemId == promterButtonRoot.GetChild(i).GetComponent<PromterButton>().itemId)
+                if (nextItem != null && nextItem.itemId == promterButtonRoot.GetChild(i).GetComponent<PromterButton>().itemId)
                 {
                     promterButtonRoot.GetChild(i).GetComponent<PromterButton>().onClick();
                     Common.cash -= hintCost;

@@ -14,9 +14,9 @@ public class PracticeDialog : MonoBehaviour
 	{
 		if (m_instance == null)
 		{
-			PracticeDialog g = Instantiate(PrefabsCache.instance.practiceDialogPrefab, GameObject.Find("Canvas").transform);
-			g.name = "PracticeDialog";
-			m_instance = g;
+			PracticeDialog dialog = Instantiate(PrefabsCache.instance.practiceDialogPrefab, GameObject.Find("Canvas").transform);
+			dialog.name = "PracticeDialog";
+			m_instance = dialog;
 		}
 
 		return m_instance;

@@ -22,24 +22,24 @@ public class PromterButton : MonoBehaviour
         // costs that item.
         if (MitingManager.instance.promterItemRoot.childCount > 0)
         {
-            PromterItem uncheckedItem = null;
+            PromterItem nextItem = null;
             for (int i = 0; i < MitingManager.instance.promterItemRoot.childCount; i++)
             {
                 PromterItem item = MitingManager.instance.promterItemRoot.GetChild(i).GetComponent<PromterItem>();
 
                 if (item.isChecked == false)
                 {
-                    uncheckedItem = item;
-                    uncheckedItem.isChecked = true;
+                    nextItem = item;
+                    nextItem.isChecked = true;
                     break;
                 }
             }
 
-            if (uncheckedItem !=null && uncheckedItem.itemId == itemId)
+            if (nextItem !=null && nextItem.itemId == itemId)
             {
                 MitingManager.instance.trueItemCount++;
                 MitingManager.instance.trueAnswerSound.playEx();
-                uncheckedItem.imageIcon.color = Color.green;
+                nextItem.imageIcon.color = Color.green;
                 StartCoroutine(setSprite(true));
                 // A hit raises both vote share and mood by one unit; a miss lowers only mood.
                 MitingManager.instance.health += MitingManager.instance.itemUnit;
@@ -61,9 +61,9 @@ public class PromterButton : MonoBehaviour
                     Destroy(_pointText.gameObject);
                 });
 
-                if (uncheckedItem != null)
+                if (nextItem != null)
                 {
-                    uncheckedItem.imageIcon.color = Color.red;
+                    nextItem.imageIcon.color = Color.red;
                 }
                 
                 StartCoroutine(setSprite(false));

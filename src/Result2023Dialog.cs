@@ -35,9 +35,9 @@ public class Result2023Dialog : MonoBehaviour
     {
         if (m_instance == null)
         {
-            Result2023Dialog g = Instantiate(PrefabsCache.instance.result2023DialogPrefab, GameObject.Find("Canvas").transform);
-            g.name = "Result2023Dialog";
-            m_instance = g;
+            Result2023Dialog dialog = Instantiate(PrefabsCache.instance.result2023DialogPrefab, GameObject.Find("Canvas").transform);
+            dialog.name = "Result2023Dialog";
+            m_instance = dialog;
         }
 
         return m_instance;

@@ -28,10 +28,10 @@ public class SettingsDialog : MonoBehaviour {
     /// </summary>
     private static SettingsDialog getInstance() {
         if (m_instance == null) {
-            SettingsDialog _gObj;
-            _gObj = Instantiate(PrefabsCache.instance.settingsDialogPrefab, GameObject.Find("Canvas").transform);
-            _gObj.name = "SettingsDialog";
-            m_instance = _gObj;
+            SettingsDialog _dialog;
+            _dialog = Instantiate(PrefabsCache.instance.settingsDialogPrefab, GameObject.Find("Canvas").transform);
+            _dialog.name = "SettingsDialog";
+            m_instance = _dialog;
         }
         return m_instance;
     }

@@ -20,10 +20,10 @@ public class SettingsMenu : MonoBehaviour {
 
     private static SettingsMenu getInstance() {
         if (m_instance == null) {
-            SettingsMenu _gObj;
-            _gObj = Instantiate(PrefabsCache.instance.settingsMenuPrefab, GameObject.Find("Canvas").transform);
-            _gObj.name = "SettingsMenu";
-            m_instance = _gObj;
+            SettingsMenu _menu;
+            _menu = Instantiate(PrefabsCache.instance.settingsMenuPrefab, GameObject.Find("Canvas").transform);
+            _menu.name = "SettingsMenu";
+            m_instance = _menu;
         }
         return m_instance;
     }

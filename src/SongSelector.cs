@@ -32,10 +32,10 @@ public class SongSelector : MonoBehaviour
     {
         if (m_instance == null)
         {
-            SongSelector _gObj;
-            _gObj = Instantiate(PrefabsCache.instance.songSelectorPrefab, GameObject.Find("Canvas").transform);
-            _gObj.name = "SongSelector";
-            m_instance = _gObj;
+            SongSelector _selector;
+            _selector = Instantiate(PrefabsCache.instance.songSelectorPrefab, GameObject.Find("Canvas").transform);
+            _selector.name = "SongSelector";
+            m_instance = _selector;
         }
         return m_instance;
     }
