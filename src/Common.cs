@@ -577,7 +577,7 @@ public class Common
                 }
                 // Bus 11 adds the custom party's short name as an extra last entry.
                 // checkAndSetNewPartyNameToTurkiye relies on it being last.
-                if(selectedBus == 11)
+                if(selectedBus == Data.NEW_PARTY_BUS)
                 {
                     // This single instance is added to every city, so all cities share one object
                     // until the map is saved and reloaded.
@@ -1052,7 +1052,7 @@ public class Common
 
     public static void checkAndSetNewPartyNameToTurkiye() {
         //only for  new_party
-        if(selectedBus == 11) {
+        if(selectedBus == Data.NEW_PARTY_BUS) {
             bool _partyNameUpdated = false;
             for(int i = 0; i < turkiye.keys.Count; i++) {
                 // If the first city already has the current short name, the loop stops there and

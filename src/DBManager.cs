@@ -131,7 +131,7 @@ public class DBManager : MonoBehaviour {
 		string partyInfo = string.Empty;
 		// Only for selectedBus 11 is the custom party sent, as five "|"-separated fields: color,
 		// logo, logo color, short name, long name. Otherwise partyData is empty.
-		if(Common.selectedBus == 11)
+		if(Common.selectedBus == Data.NEW_PARTY_BUS)
 		{
 			partyInfo += PartyCreator.selectedColor1;
 			partyInfo += "|" + PartyCreator.selectedLogo;
@@ -156,7 +156,7 @@ public class DBManager : MonoBehaviour {
 		formJson.AddField("votesRatio", _votesRatio);
 
 		string partyInfo = string.Empty;
-		if(Common.selectedBus == 11)
+		if(Common.selectedBus == Data.NEW_PARTY_BUS)
 		{
 			partyInfo += PartyCreator.selectedColor1;
 			partyInfo += "|" + PartyCreator.selectedLogo;

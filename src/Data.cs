@@ -15,7 +15,7 @@ public static class Data
     /// <summary>
     /// The bus of the player-made party. Its entry comes after the configured parties.
     /// </summary>
-    private const int NEW_PARTY_BUS = 11;
+    public const int NEW_PARTY_BUS = 11;
 
     private static JSONObject m_json;
     private static JSONObject m_partiesWithNew;
