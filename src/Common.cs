@@ -70,20 +70,20 @@ public class Common
     private static int m_selectedBus = -1;
     public static int selectedBus {
         get {
-            int m_selectedGameMode = selectedGameMode;
+            int _gameMode = selectedGameMode;
             // Mode -1 is read as mode 0 for the key. The setter below uses the raw mode instead,
             // so with mode -1 a write and a fresh read can use different keys.
-            if(selectedGameMode == -1)
-                m_selectedGameMode = 0;
+            if(selectedGameMode == GameMode.TEST)
+                _gameMode = 0;
             // The cache is not cleared when the game mode changes. After a mode switch this
             // returns the previous mode's bus until it is set again.
             if(m_selectedBus == -1)
             {
-                if(!SecuredPlayerPrefs.HasKey("selectedBus_" + m_selectedGameMode))
+                if(!SecuredPlayerPrefs.HasKey("selectedBus_" + _gameMode))
                 {
-                    SecuredPlayerPrefs.SetInt("selectedBus_" + m_selectedGameMode, 0);
+                    SecuredPlayerPrefs.SetInt("selectedBus_" + _gameMode, 0);
                 }
-                m_selectedBus = SecuredPlayerPrefs.GetInt("selectedBus_" + m_selectedGameMode);
+                m_selectedBus = SecuredPlayerPrefs.GetInt("selectedBus_" + _gameMode);
             }
             return m_selectedBus;
         }
@@ -97,7 +97,7 @@ public class Common
     //casual: 0, story: 1, 2&3 diger mod'lar(login required)
     public static string prefSuffix {
         get {
-            if(selectedGameMode == -1)
+            if(selectedGameMode == GameMode.TEST)
                 return "_" + selectedBus + "_0";
 
             return "_" + selectedBus + "_" + selectedGameMode;
@@ -778,8 +778,8 @@ public class Common
                 
                 int _randomCityId = UnityEngine.Random.Range(0, Common.turkiye.keys.Count);
                 int _randomBuildingId = UnityEngine.Random.Range(0, Data.json["buildings"].Count);
-                int _randomBuildingId2 = UnityEngine.Random.Range(0, Data.json["buildings"].list[_randomBuildingId].Count);
-                string _randomBuild = Data.json["buildings"].list[_randomBuildingId].list[_randomBuildingId2].str; //"casino0"
+                int _randomPrefabId = UnityEngine.Random.Range(0, Data.json["buildings"].list[_randomBuildingId].Count);
+                string _randomBuild = Data.json["buildings"].list[_randomBuildingId].list[_randomPrefabId].str; //"casino0"
 
                 string _building = string.Empty;
                 // Finds the first empty slot in the slot group that matches the chosen building
@@ -805,7 +805,7 @@ public class Common
 						if(theRulerPartyId > -1) 
 						{
 							_badPartyId = theRulerPartyId;
-							Common.setBuildingForCity(Common.turkiye.keys[_randomCityId], _building, _randomBuild, Data.json["defaults"][_randomBuild]["life"].i, _randomBuildingId2, _badPartyId);
+							Common.setBuildingForCity(Common.turkiye.keys[_randomCityId], _building, _randomBuild, Data.json["defaults"][_randomBuild]["life"].i, _randomPrefabId, _badPartyId);
 							NewsPaperDialog.show(Data.parties.list[_badPartyId]["name"].str + " GENEL BAŞKANI " + Common.turkiye.keys[_randomCityId]  + " ŞEHRİNDE",  
 							string.Format(Data.getMsg("NEWSPAPER_OPENING_DETAIL"), Data.parties.list[_badPartyId]["name"].str,  Common.turkiye.keys[_randomCityId], Data.json["defaults"][_randomBuild]["title"].str), _badPartyId);     
 						}    
@@ -840,14 +840,14 @@ public class Common
             _slot.AddField(_cityName, new JSONObject(JSONObject.Type.OBJECT));
         }
 
-        JSONObject _building0 = new JSONObject(JSONObject.Type.OBJECT);
-        _building0.AddField("partyId", _partiId);
-        _building0.AddField("prefabId", _prefabId);
-        _building0.AddField("building", _building);
-        _building0.AddField("life", _buildingLife);
-        _building0.AddField("slot", _slotName);
+        JSONObject _buildingInfo = new JSONObject(JSONObject.Type.OBJECT);
+        _buildingInfo.AddField("partyId", _partiId);
+        _buildingInfo.AddField("prefabId", _prefabId);
+        _buildingInfo.AddField("building", _building);
+        _buildingInfo.AddField("life", _buildingLife);
+        _buildingInfo.AddField("slot", _slotName);
 
-        _slot[_cityName].SetField(_slotName, _building0); //merkez: 30, ParteyHQ: 31, CityHQ: 32
+        _slot[_cityName].SetField(_slotName, _buildingInfo); //merkez: 30, ParteyHQ: 31, CityHQ: 32
         SecuredPlayerPrefs.SetString("buildingSlots" + prefSuffix, _slot.ToString());
     }
 
@@ -1011,9 +1011,9 @@ public class Common
         float _votes = 0;
         float _population = 0;
         for(int i = 0; i < turkiye.keys.Count; i++) {
-            float vote = getCityNufus(turkiye.keys[i]);
-            _population += vote;
-            _votes += getVotes(turkiye.keys[i]) * vote;
+            float _cityPopulation = getCityNufus(turkiye.keys[i]);
+            _population += _cityPopulation;
+            _votes += getVotes(turkiye.keys[i]) * _cityPopulation;
         }
 
         Debug.Log("getVotesForTurkiye: " + _votes * 100 / _population);
@@ -1175,7 +1175,7 @@ public class Common
     /// </summary>
     private static void addVotesToJson(string _partyName, string _cityName, float _votes, float _maxVotes = 80f) {
         float _other = 0f;
-        float _current = (float) turkiye[_cityName]["oranlar"][_partyName].list[0].f;
+        float _current = turkiye[_cityName]["oranlar"][_partyName].list[0].f;
         for(int i = 0; i < Data.parties.Count; i++) 
         {
             if(Data.parties.list[i]["name"].str != _partyName) 
@@ -1183,7 +1183,7 @@ public class Common
                 _other += turkiye[_cityName]["oranlar"][Data.parties.list[i]["name"].str].list[0].f;
             }
         }
-        float _finalVote = (float) _current + _votes;
+        float _finalVote = _current + _votes;
 
         //when selected leader's home town my party is always leader
         if(selectedLeaderCity == _cityName)
@@ -1219,7 +1219,7 @@ public class Common
                 if(_other > 0f) {
                     // Others scale by their old share over their old total. Example: final 50,
                     // others at 30 and 10 (total 40), giving 37.5 and 12.5.
-                    _party.Add((100f - _finalVote) * ((float) turkiye[_cityName]["oranlar"][Data.parties.list[i]["name"].str].list[0].f / _other));
+                    _party.Add((100f - _finalVote) * (turkiye[_cityName]["oranlar"][Data.parties.list[i]["name"].str].list[0].f / _other));
                 } else {
                     _party.Add(0);
                 }
@@ -1270,14 +1270,14 @@ public class Common
         }
 
         if(turkiye.HasField(_cityName) && turkiye[_cityName]["oranlar"].HasField(Data.parties.list[_partiId]["name"].str)) {
-            return (float) turkiye[_cityName]["oranlar"][Data.parties.list[_partiId]["name"].str].list[0].f / 100f;
+            return turkiye[_cityName]["oranlar"][Data.parties.list[_partiId]["name"].str].list[0].f / 100f;
         }
         return 0;
     }
 
     public static float getCityNufus(string _cityName) 
     {
-        return (float) turkiye[_cityName]["nüfus"].f;
+        return turkiye[_cityName]["nüfus"].f;
     }
 
     public static int getCityLevel(string _cityName) 
@@ -1299,7 +1299,7 @@ public class Common
             JSONObject _party = new JSONObject(JSONObject.Type.OBJECT);
             _party.AddField("id", i);
             _party.AddField("name", Data.parties.list[i]["name"].str);
-            _party.AddField("oran", (float) turkiye[_cityName]["oranlar"][Data.parties.list[i]["name"].str].list[0].f);
+            _party.AddField("oran", turkiye[_cityName]["oranlar"][Data.parties.list[i]["name"].str].list[0].f);
             // The first party seeds the list; later ones are inserted before the first smaller
             // share, or appended at the end.
             if(_sortedOranlar.Count == 0) {
@@ -1399,7 +1399,7 @@ public class Common
             JSONObject _party = new JSONObject(JSONObject.Type.OBJECT);
             _party.AddField("id", i);
             _party.AddField("name", Data.parties.list[i]["name"].str);
-            _party.AddField("oran", (float) turkiyeSurvey["cities"][_cityName]["votes"].list[i].f);
+            _party.AddField("oran", turkiyeSurvey["cities"][_cityName]["votes"].list[i].f);
             for(int k = 0; k < _sortedOranlar.Count; k++) {
                 if(_sortedOranlar.list[k]["oran"].f < _party["oran"].f) {
                     _sortedOranlar.list.Insert(k, _party);
@@ -1450,7 +1450,7 @@ public class Common
         turkiyeSurvey["cities"][_cityName].SetField("daysLeft", daysLeft);
         string _partyName = Data.parties.list[Common.selectedBus]["name"].str;
         float _other = 0f;
-        float _current = (float) turkiye[_cityName]["oranlar"][_partyName].list[0].f;
+        float _current = turkiye[_cityName]["oranlar"][_partyName].list[0].f;
         for(int i = 0; i < Data.parties.Count; i++) 
         {
             if(Data.parties.list[i]["name"].str != _partyName) 
@@ -1494,29 +1494,29 @@ public class Common
         int _champ = Common.selectedBus;
         float _maxVote = _finalVote;
         // The same per-city vote array layout is used for every city, indexed by party id.
-        JSONObject _ankaraVotes = new JSONObject(JSONObject.Type.OBJECT);
+        JSONObject _cityVotes = new JSONObject(JSONObject.Type.OBJECT);
         for(int i = 0; i < Data.parties.Count; i++) 
         {
             if(Data.parties.list[i]["name"].str == _partyName) 
             {
-                _ankaraVotes.Add(_finalVote);
+                _cityVotes.Add(_finalVote);
             }
             else 
             {
                 if(_other > 0f) {
-                    float _vote = (100f - _finalVote) * ((float) turkiye[_cityName]["oranlar"][Data.parties.list[i]["name"].str].list[0].f / _otherTotal);
-                    _ankaraVotes.Add(_vote);
+                    float _vote = (100f - _finalVote) * (turkiye[_cityName]["oranlar"][Data.parties.list[i]["name"].str].list[0].f / _otherTotal);
+                    _cityVotes.Add(_vote);
                     if(_vote > _maxVote) {
                         _maxVote = _vote;
                         _champ = i;
                     }
                 } else {
-                    _ankaraVotes.Add(0);
+                    _cityVotes.Add(0);
                 }
             }
         }
         turkiyeSurvey["cities"][_cityName].SetField("champ", _champ);
-        turkiyeSurvey["cities"][_cityName].SetField("votes", _ankaraVotes);
+        turkiyeSurvey["cities"][_cityName].SetField("votes", _cityVotes);
     }
     public static float votePercentage = 100;
 }
