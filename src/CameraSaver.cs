@@ -14,8 +14,6 @@ public class CameraSaver : MonoBehaviour
     public Camera busCamera;
     public Camera flagCamera;
 
-    const int NEW_PARTY = 11;
-
     static string logoPath { get { return Application.persistentDataPath + "/partyLogo_" + Common.selectedGameMode + ".png"; } }
     static string busPath { get { return Application.persistentDataPath + "/partyBus_" + Common.selectedGameMode + ".png"; } }
     static string flagPath { get { return Application.persistentDataPath + "/partyFlag_" + Common.selectedGameMode + ".png"; } }
@@ -110,27 +108,27 @@ public class CameraSaver : MonoBehaviour
 
     private static void setBusTexture(Texture2D _tex)
     {
-        if (PrefabsCache.instance.busTextures.Length > NEW_PARTY)
+        if (PrefabsCache.instance.busTextures.Length > Data.NEW_PARTY_BUS)
         {
-            PrefabsCache.instance.busTextures[NEW_PARTY] = _tex;
+            PrefabsCache.instance.busTextures[Data.NEW_PARTY_BUS] = _tex;
         }
     }
 
     private static Sprite setLogo(Texture2D _tex)
     {
         Sprite _sprite = Sprite.Create(_tex, new Rect(0, 0, _tex.width, _tex.height), new Vector2(0.5f, 0.5f));
-        if (PrefabsCache.instance.partyLogoSprites.Length > NEW_PARTY)
+        if (PrefabsCache.instance.partyLogoSprites.Length > Data.NEW_PARTY_BUS)
         {
-            PrefabsCache.instance.partyLogoSprites[NEW_PARTY] = _sprite;
+            PrefabsCache.instance.partyLogoSprites[Data.NEW_PARTY_BUS] = _sprite;
         }
         return _sprite;
     }
 
     private static void setFlag(Texture2D _tex)
     {
-        if (PrefabsCache.instance.partyFlags.Length > NEW_PARTY)
+        if (PrefabsCache.instance.partyFlags.Length > Data.NEW_PARTY_BUS)
         {
-            PrefabsCache.instance.partyFlags[NEW_PARTY] = _tex;
+            PrefabsCache.instance.partyFlags[Data.NEW_PARTY_BUS] = _tex;
         }
     }
 }

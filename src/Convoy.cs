@@ -33,7 +33,7 @@ public class Convoy : MonoBehaviour
 
         // Party index 11 gets a fixed sign of its title plus "Genel Merkezi" and is also barred
         // from skins below.
-        if (Common.selectedBus == 11)
+        if (Common.selectedBus == Data.NEW_PARTY_BUS)
         {
             tabelaText.text = Data.parties.list[Common.selectedBus]["title"].str + "\nGenel Merkezi";
         }
@@ -57,7 +57,7 @@ public class Convoy : MonoBehaviour
         // sits at index N and is sold as item "skinN".
         tempSkin = 0;
 
-        if (Common.selectedBus == 11 || !Data.parties.list[Common.selectedBus].HasField("skins"))
+        if (Common.selectedBus == Data.NEW_PARTY_BUS || !Data.parties.list[Common.selectedBus].HasField("skins"))
         {
             skinSelectButtons[0].SetActive(false);
             skinSelectButtons[1].SetActive(false);

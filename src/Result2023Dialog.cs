@@ -86,7 +86,7 @@ public class Result2023Dialog : MonoBehaviour
         health = 0f;
 
         // Shows the custom party row only when the player chose the custom party.
-        if (Common.selectedBus != 11)
+        if (Common.selectedBus != Data.NEW_PARTY_BUS)
         {
             partyStats[11].gameObject.SetActive(false);
         }

@@ -35,7 +35,7 @@ public class SelectBusMenu : MonoBehaviour
             Destroy(removeAdsButton);
         }
 
-        if (Common.selectedBus == 11)
+        if (Common.selectedBus == Data.NEW_PARTY_BUS)
         {
             Data.cleanNewParty();
         }
@@ -125,7 +125,7 @@ public class SelectBusMenu : MonoBehaviour
         if(partyNameTweener != null)
             partyNameTweener.Kill();
 
-        if (Common.selectedBus != 11)
+        if (Common.selectedBus != Data.NEW_PARTY_BUS)
         {
             partyNameTweener = partyNameRect.DOSizeDelta(new Vector2(partyNameRect.sizeDelta.x, 0), 0.2f).OnComplete(delegate {
                 // Dotless and dotted i are mapped by hand because ToUpper does not follow Turkish
@@ -139,7 +139,7 @@ public class SelectBusMenu : MonoBehaviour
             partyNameTweener = partyNameRect.DOSizeDelta(new Vector2(partyNameRect.sizeDelta.x, 0), 0.2f);
         }
 
-        if (Common.selectedBus == 11)
+        if (Common.selectedBus == Data.NEW_PARTY_BUS)
         {
             partyCreator.createdLogoRawImage.SetActive(true);
             partyCreator.GetComponent<RectTransform>().DOAnchorPosY(20, 0.3f);
@@ -159,7 +159,7 @@ public class SelectBusMenu : MonoBehaviour
             _modeString = "MİTİNG MODU";
         }
 
-        if(Common.selectedBus == 11) {
+        if(Common.selectedBus == Data.NEW_PARTY_BUS) {
             _modeString += "\n" + (!Common.iAmTheRuler ? "MUHALEFET " : "İKTİDAR ") + PartyCreator.selectedShortName + "\n";
         } else {
             _modeString += "\n" + (!Common.iAmTheRuler ? "MUHALEFET " : "İKTİDAR ") + Data.json["parties"].list[Common.selectedBus]["name"].str + "\n";
@@ -198,7 +198,7 @@ public class SelectBusMenu : MonoBehaviour
 
     public void onSelectBusClick()
     {
-        if (Common.selectedBus == 11)
+        if (Common.selectedBus == Data.NEW_PARTY_BUS)
         {
             // The custom party needs both names and a short name that checkPartyName does not
             // report as taken.

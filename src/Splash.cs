@@ -139,7 +139,7 @@ public class Splash : MonoBehaviour {
 			bool startGameWithBus = true;
 			// Bus 11 needs all three camera-made images; if any is missing the player goes back to
 			// mode selection.
-			if (Common.selectedBus == 11) {
+			if (Common.selectedBus == Data.NEW_PARTY_BUS) {
 				if (CameraSaver.getBusTexture () && CameraSaver.getLogoSprite () && CameraSaver.getFlagTexture ()) {
 					startGameWithBus = true;
 				} else {
